@@ -6,7 +6,6 @@ using Pictures = USBtoI2C.Properties.Resources;
 using System.IO;
 using System.Drawing.Imaging;
 using Microsoft.Win32;
-using I2CBootLoader;
 using I2C_ScriptEngine;
 using PP_COM_Wrapper;
 
@@ -322,6 +321,23 @@ namespace USBtoI2C
 
         //================ Event Handling ========================
         #region Event Handling
+        private delegate void DelegateProgID(string progID);
+
+        private int StartCOMObject()
+        {
+            try
+            {
+                pp = new PSoCProgrammerCOM_ObjectClass();
+            }
+            catch (Exception)
+            {
+                return -1;
+            }
+            pp.Connected += OnProgrammerConnected;
+            pp.Disconnected += OnProgrammerDisconnected;
+            return 0;
+        }
+
         private void OnProgrammerConnected(string progID)
         {
             if (this.InvokeRequired)
@@ -933,6 +949,129 @@ namespace USBtoI2C
                 }
                 else return;
             }
+        }
+
+        private void Process()
+        {
+            if (EmptyRTB || Check_CTRL_ENTER || LinesSize != richTextBoxInput.Lines.Length)
+            {
+                EmptyRTB = false;
+                Check_CTRL_ENTER = false;
+                Process("all");
+            }
+            else
+                ProcessCurrentCommand();
+        }
+
+        private void Process(string range)
+        {
+            int CurrentSelectionStart = 0, CurrentSelectionLength = 0;
+            Win32.POINT scroll = GetScrollPos();
+            StoreCurrent(ref CurrentSelectionStart, ref CurrentSelectionLength);
+
+            richTextBoxInput.SelectAll();
+            richTextBoxInput.SelectionColor = Color.Black;
+            richTextBoxInput.SelectionFont = new Font("Courier New", 12, FontStyle.Bold);
+            ProcessAllCommands();
+
+            RestoreCurrent(CurrentSelectionStart, CurrentSelectionLength);
+            SetScrollPos(scroll);
+        }
+
+        /// <summary>
+        /// True when the command on this line runs on to the next line (its last lexem is a message)
+        /// </summary>
+        private bool IsCommandContinued(int LineNumber)
+        {
+            CLexemIT.Clear();
+            CLexemAnalizer lineAnalizer = new CLexemAnalizer(CLexemIT);
+            lineAnalizer.SetCommandLine(linesRtb[LineNumber], LineNumber);
+            lineAnalizer.StripCommand(g_VarStruct);
+            int n = CLexemIT.LexemTable.Count;
+            if (n > 1 && CLexemIT.LexemTable[n - 1].LexType == LexemType.SCRIPT_COMMENT)
+                n--;
+            return n > 0 && CLexemIT.LexemTable[n - 1].LexType == LexemType.SCRIPT_MSG;
+        }
+
+        /// <summary>
+        /// Fills the lexem table with the command that the line belongs to
+        /// </summary>
+        private void GetCommand(int LineNumber)
+        {
+            linesRtb = richTextBoxInput.Lines;
+            CLexemT.Clear();
+            if (LineNumber >= linesRtb.Length) return;
+
+            int first = LineNumber;
+            while (first > 0 && IsCommandContinued(first - 1)) first--;
+
+            for (int i = first; i < linesRtb.Length; i++)
+            {
+                CLexemA.SetCommandLine(linesRtb[i], i);
+                CLexemA.StripCommand(g_VarStruct);
+                if (i >= LineNumber && !IsCommandContinued(i)) break;
+            }
+        }
+
+        /// <summary>
+        /// Drops a comment that stands on a line of its own after the command
+        /// </summary>
+        private void UpdateTable()
+        {
+            int n = CLexemT.LexemTable.Count;
+            if (n >= 2 && CLexemT.LexemTable[n - 1].LexType == LexemType.SCRIPT_COMMENT
+                && CLexemT.LexemTable[n - 1].LNumber != CLexemT.LexemTable[n - 2].LNumber)
+                CLexemT.RemoveAt(n - 1);
+        }
+
+        private void DrawCommand(int LineNumber)
+        {
+            int StartLine = LineNumber, EndLine = LineNumber;
+            CSyntaxA.AnalizeCommand();
+            CLexemT.GetCurrentLinePos(ref StartLine, ref EndLine);
+            if (EndLine >= linesRtb.Length) return;
+
+            int start = richTextBoxInput.GetFirstCharIndexFromLine(StartLine);
+            richTextBoxInput.Select(start, richTextBoxInput.GetFirstCharIndexFromLine(EndLine) + linesRtb[EndLine].Length - start);
+            richTextBoxInput.SelectionColor = Color.Black;
+            richTextBoxInput.SelectionFont = new Font("Courier New", 12, FontStyle.Bold);
+            RedrawCommand();
+        }
+
+        /// <summary>
+        /// Finds the first lexem in error: its line and position, from 1
+        /// </summary>
+        private bool VerifyCommand(out int LineIndex, out int PosIndex)
+        {
+            foreach (Lexem lexem in CLexemT.LexemTable)
+            {
+                if (lexem.Syntax_Status == LexemType.SCRIPT_KEY_WORD)
+                {
+                    LineIndex = lexem.LNumber + 1;
+                    PosIndex = lexem.St_Pos + 1;
+                    return false;
+                }
+            }
+            LineIndex = -1;
+            PosIndex = -1;
+            return true;
+        }
+
+        /// <summary>
+        /// The first and last line of the command under the caret
+        /// </summary>
+        private void GetCurrentCmdRange(ref int StartLine, ref int EndLine)
+        {
+            int CurrentLine = richTextBoxInput.GetLineFromCharIndex(richTextBoxInput.SelectionStart);
+            GetCommand(CurrentLine);
+            UpdateTable();
+            if (!CLexemT.GetCurrentLinePos(ref StartLine, ref EndLine))
+                StartLine = EndLine = CurrentLine;
+        }
+
+        private void SetInsertCmdLine(bool state)
+        {
+            InsertCmdLine = state;
         }
         #endregion
     }

@@ -430,9 +430,9 @@ namespace USBtoI2C
                         addr = Byte.Parse(cbAddress.Items[cbAddress.SelectedIndex].ToString(), System.Globalization.NumberStyles.AllowHexSpecifier);
                     else
                     {
-                        Int32 hr;
-                        hr = AutoDetection(out addr);
-                        if (!SUCCEEDED(hr))
+                        Int32 hrDetect;
+                        hrDetect = AutoDetection(out addr);
+                        if (!SUCCEEDED(hrDetect))
                             return;
                     }
                 }

@@ -141,8 +141,8 @@ namespace USBtoI2C
             
             GetChartSize(out image_width, out image_heigth);
 
-            Bitmap image;
-            chart.DrawToBitmap(image_width, image_heigth, out image);
+            Bitmap image = null;
+            chart.DrawToBitmap(image_width, image_heigth, ref image);
             Clipboard.SetImage(image);
         }
 
