@@ -5,13 +5,13 @@ using System.Windows.Forms;
 namespace USBtoI2C
 {
     /// <summary>
-    /// Asks for the 7-bit I2C address (00-7F, hex) a .dld file is converted for.
+    /// Asks for the 7-bit I2C address (00-7F, listed in hex) a .dld file is converted for.
     /// Shown with ShowDialog: OK or Cancel; GetCurrentAddress gives the chosen address.
     /// </summary>
     public class AddressForm : Form
     {
         private Label labelAddress;
-        private NumericUpDown numericUpDownAddress;
+        private ComboBox cbAddress;
         private Button buttonOk;
         private Button buttonCancel;
 
@@ -25,28 +25,38 @@ namespace USBtoI2C
         /// </summary>
         public byte GetCurrentAddress()
         {
-            return (byte)numericUpDownAddress.Value;
+            return (byte)cbAddress.SelectedIndex;
+        }
+
+        /// <summary>
+        /// The form is kept and shown again: each time it opens, the address list has the focus.
+        /// </summary>
+        protected override void OnVisibleChanged(EventArgs e)
+        {
+            base.OnVisibleChanged(e);
+            if (Visible)
+                ActiveControl = cbAddress;
         }
 
         private void InitializeComponent()
         {
             labelAddress = new Label();
-            numericUpDownAddress = new NumericUpDown();
+            cbAddress = new ComboBox();
             buttonOk = new Button();
             buttonCancel = new Button();
-            ((System.ComponentModel.ISupportInitialize)numericUpDownAddress).BeginInit();
             SuspendLayout();
 
             labelAddress.AutoSize = true;
             labelAddress.Location = new Point(12, 16);
             labelAddress.Text = "I2C slave address (hex, 7-bit):";
 
-            numericUpDownAddress.Hexadecimal = true;
-            numericUpDownAddress.Minimum = 0x00;
-            numericUpDownAddress.Maximum = 0x7F;
-            numericUpDownAddress.Location = new Point(190, 13);
-            numericUpDownAddress.Size = new Size(56, 20);
-            numericUpDownAddress.TabIndex = 0;
+            cbAddress.DropDownStyle = ComboBoxStyle.DropDownList;
+            for (int i = 0; i <= 0x7F; i++)
+                cbAddress.Items.Add(i.ToString("X2"));
+            cbAddress.SelectedIndex = 0;
+            cbAddress.Location = new Point(190, 13);
+            cbAddress.Size = new Size(56, 21);
+            cbAddress.TabIndex = 0;
 
             buttonOk.Text = "OK";
             buttonOk.DialogResult = DialogResult.OK;
@@ -64,7 +74,7 @@ namespace USBtoI2C
             CancelButton = buttonCancel;
             ClientSize = new Size(258, 83);
             Controls.Add(labelAddress);
-            Controls.Add(numericUpDownAddress);
+            Controls.Add(cbAddress);
             Controls.Add(buttonOk);
             Controls.Add(buttonCancel);
             FormBorderStyle = FormBorderStyle.FixedDialog;
@@ -74,7 +84,6 @@ namespace USBtoI2C
             StartPosition = FormStartPosition.CenterParent;
             Text = "I2C Address";
 
-            ((System.ComponentModel.ISupportInitialize)numericUpDownAddress).EndInit();
             ResumeLayout(false);
             PerformLayout();
         }

@@ -328,12 +328,12 @@ namespace Chart
 
         private static float MapX(double x, double xMin, double xMax, Rectangle plot)
         {
-            return Clamp(plot.Left + (x - xMin) / (xMax - xMin) * plot.Width);
+            return Clamp(plot.Left + (x - xMin) / (xMax - xMin) * (plot.Width - 1));
         }
 
         private static float MapY(double y, double yMin, double yMax, Rectangle plot)
         {
-            return Clamp(plot.Bottom - (y - yMin) / (yMax - yMin) * plot.Height);
+            return Clamp(plot.Bottom - 1 - (y - yMin) / (yMax - yMin) * (plot.Height - 1));
         }
 
         /// <summary>Keeps far off-range points within what GDI+ draws well (the plot clips them).</summary>
