@@ -127,13 +127,9 @@ namespace I2C_ScriptEngine
         /// <summary>
         /// Puts a deep copy of this command into copy.
         /// </summary>
-        public abstract void Clone(ref CmdInfo copy);
-
-        protected void CopyBase(CmdInfo copy)
+        public virtual void Clone(ref CmdInfo copy)
         {
-            copy.NewLine = NewLine;
-            copy.timeStamp = timeStamp;
-            copy.m_hr = m_hr;
+            copy = (CmdInfo)MemberwiseClone();
         }
     }
 
@@ -159,28 +155,11 @@ namespace I2C_ScriptEngine
 
         public override void Clone(ref CmdInfo copy)
         {
-            CommandInfoI2C c = new CommandInfoI2C();
-            CopyBase(c);
-            foreach (dataInSettings d in dataIn)
-            {
-                dataInSettings dc = new dataInSettings();
-                dc.mode = d.mode;
-                dc.delay = d.delay;
-                dc.dataIn = (byte[])d.dataIn.Clone();
-                c.dataIn.Add(dc);
-            }
+            CommandInfoI2C c = (CommandInfoI2C)MemberwiseClone();
+            c.dataIn = dataIn.ConvertAll(d => new dataInSettings { mode = d.mode, dataIn = (byte[])d.dataIn.Clone(), delay = d.delay });
             c.dataOut = (byte[])dataOut.Clone();
-            foreach (VarParams v in VarParams)
-            {
-                VarParams vc = new VarParams();
-                vc.ByteIndex = v.ByteIndex;
-                vc.VarIndex = v.VarIndex;
-                vc.VarPos = v.VarPos;
-                c.VarParams.Add(vc);
-            }
-            c.ListOfActiveVars.AddRange(ListOfActiveVars);
-            c.Address = Address;
-            c.Mode = Mode;
+            c.VarParams = VarParams.ConvertAll(v => new VarParams { ByteIndex = v.ByteIndex, VarIndex = v.VarIndex, VarPos = v.VarPos });
+            c.ListOfActiveVars = new List<int>(ListOfActiveVars);
             copy = c;
         }
     }
@@ -196,14 +175,6 @@ namespace I2C_ScriptEngine
         {
             return enumCmdType.CMD_VCC;
         }
-
-        public override void Clone(ref CmdInfo copy)
-        {
-            CommandInfoVcc c = new CommandInfoVcc();
-            CopyBase(c);
-            c.vcc = vcc;
-            copy = c;
-        }
     }
 
     /// <summary>
@@ -217,14 +188,6 @@ namespace I2C_ScriptEngine
         {
             return enumCmdType.CMD_SPEED;
         }
-
-        public override void Clone(ref CmdInfo copy)
-        {
-            CommandInfoSpeed c = new CommandInfoSpeed();
-            CopyBase(c);
-            c.speed = speed;
-            copy = c;
-        }
     }
 
     /// <summary>
@@ -237,14 +200,6 @@ namespace I2C_ScriptEngine
         public override enumCmdType GetCmdType()
         {
             return enumCmdType.CMD_DELAY;
-        }
-
-        public override void Clone(ref CmdInfo copy)
-        {
-            CommandInfoDelay c = new CommandInfoDelay();
-            CopyBase(c);
-            c.delay = delay;
-            copy = c;
         }
     }
 }
