@@ -787,7 +787,7 @@ namespace USBtoI2C
 
                 richTextBoxInput.Select(FirstChIndex, 0);
                 end_index = richTextBoxInput.GetFirstCharIndexFromLine(EndIndLine) + linesRtb[EndIndLine].Length - richTextBoxInput.GetFirstCharIndexFromLine(StartIndLine);
-                int cu_start = FirstChIndex;
+                int cu_start = richTextBoxInput.GetFirstCharIndexFromLine(StartIndLine);
                 while (indx != CLexemT.LexemTable.Count && i == CLexemT.LexemTable[indx].LNumber)
                 {
                     string name = CLexemT.LexemTable[indx].LexName;
