@@ -961,6 +961,7 @@ namespace USBtoI2C
 
         private void cb_DrawItem(object sender, DrawItemEventArgs e)
         {
+            if (e.Index < 0) return;
             if (dataGridViewVariables.CurrentCell.ColumnIndex == dataGridViewVariables.Columns["ColColor"].Index)
             {
                 string StrColor = "";
