@@ -9,6 +9,7 @@
 // Each slave is a 256-byte register file: the first byte written sets the register pointer, further
 // bytes are stored; reads return bytes from the pointer; both auto-increment. Slaves answer only while
 // the target power is on; an absent address NACKs. Power, voltage and speed are state of each bridge.
+// A transfer takes a millisecond, as a USB round trip to a bridge does.
 // Every method returns >= 0 on success and < 0 on failure, with the error text in the last out string.
 
 using System;
@@ -25,6 +26,7 @@ namespace PP_COM_Wrapper
         private const int S_OK = 0;
         private const int E_FAIL = -1;
         private const int PollPeriod = 1000;
+        private const int TransferTime = 1;
         private static readonly string[] Voltages = { "5.0", "3.3", "2.5", "1.8" };
 
         private class Slave
@@ -298,6 +300,7 @@ namespace PP_COM_Wrapper
         /// </summary>
         public int I2C_SendData(byte deviceAddress, object dataIN, bool stop, out object status, out string strError)
         {
+            Thread.Sleep(TransferTime);
             lock (sync)
             {
                 status = null;
@@ -332,6 +335,7 @@ namespace PP_COM_Wrapper
         /// </summary>
         public int I2C_ReadData(byte deviceAddress, int readLen, bool stop, out object dataOUT, out string strError)
         {
+            Thread.Sleep(TransferTime);
             lock (sync)
             {
                 dataOUT = null;
