@@ -484,6 +484,7 @@ namespace USBtoI2C
             }
             else
             {
+                aborted = true;
                 ScriptEngine.Stop();
             }
             fChange = true;
