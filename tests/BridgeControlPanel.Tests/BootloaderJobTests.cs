@@ -28,20 +28,6 @@ namespace BridgeControlPanel.Tests
             owner.GetType().GetMethod(handler, Private).Invoke(owner, new object[] { owner, EventArgs.Empty });
         }
 
-        /// <summary>
-        /// Runs an action that opens a file dialog: it is answered with path; other dialogs go to the handler.
-        /// </summary>
-        private static void AnswerFile(MainFormHarness app, FileDialog dialog, string path, Action action, Func<Form, bool> other = null)
-        {
-            app.Answer(action, open =>
-            {
-                if (other != null && other(open))
-                    return;
-                ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", Private).GetValue(dialog)).Text = path;
-                ((Button)typeof(FileDialog).GetField("openSaveButton", Private).GetValue(dialog)).PerformClick();
-            });
-        }
-
         private static string Dld(int records)
         {
             StringBuilder sb = new StringBuilder();
@@ -63,7 +49,7 @@ namespace BridgeControlPanel.Tests
                 if (dialog == null || done)
                     return;
                 done = true;
-                AnswerFile(app, Field<OpenFileDialog>(dialog, "openBootloaderDialog"), dld,
+                app.AnswerFileDialog(Field<OpenFileDialog>(dialog, "openBootloaderDialog"), dld,
                     () => Click(dialog, "buttonFName_Click"), form => form == dialog);
                 try
                 {
@@ -97,7 +83,7 @@ namespace BridgeControlPanel.Tests
             using (MainFormHarness app = new MainFormHarness())
             {
                 OpenFileDialog files = app.Get<OpenFileDialog>("openBLfileDialog");
-                AnswerFile(app, files, MainFormHarness.TempFile("boot.txt", "w 50 00 01 p\nr 50 x p"),
+                app.AnswerFileDialog(files, MainFormHarness.TempFile("boot.txt", "w 50 00 01 p\nr 50 x p"),
                     () => app.Click("openI2CBLFileToolStripMenuItem_Click"));
                 Assert.Equal("w 50 00 01 p\nr 50 x p", app.Input.Text);
 
@@ -109,14 +95,14 @@ namespace BridgeControlPanel.Tests
                     Field<Button>(open, "buttonOk").PerformClick();
                     return true;
                 };
-                AnswerFile(app, files, MainFormHarness.TempFile("boot.dld", "FF380001\r\nff3a02\r\n"),
+                app.AnswerFileDialog(files, MainFormHarness.TempFile("boot.dld", "FF380001\r\nff3a02\r\n"),
                     () => app.Click("openI2CBLFileToolStripMenuItem_Click"), address50);
                 Assert.Equal(new[] { "w 50 FF 38 00 01 p", "w 50 FF 3A 02 p" }, app.Input.Lines);
                 app.Input.Select(0, 1);
                 Assert.Equal(Color.Blue.ToArgb(), app.Input.SelectionColor.ToArgb());
                 Assert.Empty(app.Messages);
 
-                AnswerFile(app, files, MainFormHarness.TempFile("bad.dld", "FF38\r\nFF3G\r\n"),
+                app.AnswerFileDialog(files, MainFormHarness.TempFile("bad.dld", "FF38\r\nFF3G\r\n"),
                     () => app.Click("openI2CBLFileToolStripMenuItem_Click"), address50);
                 Assert.Single(app.Messages);
                 Assert.StartsWith("Line 2 ", app.Messages[0]);

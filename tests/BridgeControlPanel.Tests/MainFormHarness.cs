@@ -155,12 +155,21 @@ namespace BridgeControlPanel.Tests
         }
 
         /// <summary>
-        /// Answers a file dialog of the main form with a path, as if typed and confirmed.
+        /// Answers a file dialog with a path, as if typed and confirmed; other dialogs go to the handler
+        /// first (it tells whether it took the form). Mono's file dialog fills its view from a worker thread
+        /// that fails if the dialog is gone before it ends: the answer waits a little.
         /// </summary>
-        public void AnswerFileDialog(FileDialog dialog, string path, Action action)
+        public void AnswerFileDialog(FileDialog dialog, string path, Action action, Func<Form, bool> other = null)
         {
+            Stopwatch shown = null;
             Answer(action, open =>
             {
+                if (other != null && other(open))
+                    return;
+                if (shown == null)
+                    shown = Stopwatch.StartNew();
+                if (shown.ElapsedMilliseconds < 300)
+                    return;
                 const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
                 ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", flags).GetValue(dialog)).Text = path;
                 ((Button)typeof(FileDialog).GetField("openSaveButton", flags).GetValue(dialog)).PerformClick();
