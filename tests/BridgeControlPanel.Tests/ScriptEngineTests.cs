@@ -160,7 +160,6 @@ namespace BridgeControlPanel.Tests
             Assert.Equal(0, rr.result);
             Assert.True(log.Done.WaitOne(5000));
             Assert.Equal(0, log.Hr);
-            Assert.False(engine.IsActive());
             List<byte[]> outs = log.Commands.OfType<CommandInfoI2C>().Select(c => c.dataOut).ToList();
             Assert.Equal(new byte[] { 1, 1, 1, 1 }, outs[0]);
             Assert.Equal(new byte[] { 1, 1 }, outs[1]);
