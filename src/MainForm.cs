@@ -288,7 +288,7 @@ namespace USBtoI2C
 
         private void sdaveOtherToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            theExportDialog.ShowDialog();
+            toolStripButtonExportCollectedData_Click(sender, e);
         }
 
         #endregion
