@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using USBtoI2C;
 using Xunit;
 
@@ -176,11 +177,18 @@ namespace BridgeControlPanel.Tests
             });
         }
 
+        /// <summary>
+        /// Closes the window (it keeps its settings, as at every close), then forgets what it kept, so that
+        /// the next window starts afresh.
+        /// </summary>
         public void Dispose()
         {
             Answer(() => Form.Close());
             Form.Dispose();
             Pump(50);
+            Registry.CurrentUser.DeleteSubKeyTree(@"Software\BridgeControlPanel", false);
+            File.Delete(VariablesPersistantData.GetVarsIniFileName());
+            File.Delete(PersistantData.GetCurrentUserPath() + "usb2iic.cmd");
         }
     }
 }

@@ -13,21 +13,11 @@ namespace BridgeControlPanel.Tests
 {
     /// <summary>
     /// The settings jobs through the main window: what comes back at a start, what Exit keeps, and the
-    /// Data Settings dialog. Each test starts and ends with nothing kept for the user.
+    /// Data Settings dialog. Each test starts with nothing kept for the user (see MainFormHarness.Dispose).
     /// </summary>
     [Collection("MainForm")]
-    public class SettingsJobTests : IDisposable
+    public class SettingsJobTests
     {
-        public SettingsJobTests() { Forget(); }
-        public void Dispose() { Forget(); }
-
-        private static void Forget()
-        {
-            Registry.CurrentUser.DeleteSubKeyTree(@"Software\BridgeControlPanel", false);
-            File.Delete(VariablesPersistantData.GetVarsIniFileName());
-            File.Delete(PersistantData.GetCurrentUserPath() + "usb2iic.cmd");
-        }
-
         private static T Field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
@@ -100,17 +90,17 @@ namespace BridgeControlPanel.Tests
                 app.Get<RadioButton>("rbHight").PerformClick();
                 app.Click("exitToolStripMenuItem_Click");
                 Assert.True(app.Form.IsDisposed);
-            }
 
-            string port, quality;
-            int splitter;
-            Assert.True(PersistantData.GetPort(out port) & PersistantData.GetSplitterDistance(out splitter) & PersistantData.GetChartQuality(out quality));
-            Assert.Equal(new object[] { MainFormHarness.Bridge, 150, "true" }, new object[] { port, splitter, quality });
-            Assert.Equal("w 08 00 01 p", File.ReadAllText(PersistantData.GetCurrentUserPath() + "usb2iic.cmd"));
-            ConfigData vars = new ConfigData();
-            VariablesPersistantData.LoadFileToStruct(ref vars, VariablesPersistantData.GetVarsIniFileName());
-            Assert.True(vars.VarSettings[7].Active);
-            Assert.Equal(1, vars.GetActiveVarsCount());
+                string port, quality;
+                int splitter;
+                Assert.True(PersistantData.GetPort(out port) & PersistantData.GetSplitterDistance(out splitter) & PersistantData.GetChartQuality(out quality));
+                Assert.Equal(new object[] { MainFormHarness.Bridge, 150, "true" }, new object[] { port, splitter, quality });
+                Assert.Equal("w 08 00 01 p", File.ReadAllText(PersistantData.GetCurrentUserPath() + "usb2iic.cmd"));
+                ConfigData vars = new ConfigData();
+                VariablesPersistantData.LoadFileToStruct(ref vars, VariablesPersistantData.GetVarsIniFileName());
+                Assert.True(vars.VarSettings[7].Active);
+                Assert.Equal(1, vars.GetActiveVarsCount());
+            }
         }
 
         [Fact]
