@@ -7,6 +7,7 @@ using System.Text;
 using System.Windows.Forms;
 using USBtoI2C;
 using Xunit;
+using static BridgeControlPanel.Tests.MainFormHarness;
 
 namespace BridgeControlPanel.Tests
 {
@@ -17,16 +18,6 @@ namespace BridgeControlPanel.Tests
     public class BootloaderJobTests
     {
         private const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
-
-        private static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, Private).GetValue(owner);
-        }
-
-        private static void Click(object owner, string handler)
-        {
-            owner.GetType().GetMethod(handler, Private).Invoke(owner, new object[] { owner, EventArgs.Empty });
-        }
 
         private static string Dld(int records)
         {

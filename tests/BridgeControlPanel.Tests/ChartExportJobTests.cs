@@ -11,6 +11,7 @@ using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using USBtoI2C;
 using Xunit;
+using static BridgeControlPanel.Tests.MainFormHarness;
 
 namespace BridgeControlPanel.Tests
 {
@@ -50,16 +51,6 @@ namespace BridgeControlPanel.Tests
             app.Answer(() => app.Click("buttonRepeat_Click"));
             Assert.True(app.WaitUntil(() => !engine.IsBusy()));
             app.Pump(100);
-        }
-
-        private static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, Private).GetValue(owner);
-        }
-
-        private static void Press(ExportDialog dialog, string handler)
-        {
-            dialog.GetType().GetMethod(handler, Private).Invoke(dialog, new object[] { dialog, EventArgs.Empty });
         }
 
         /// <summary>
@@ -114,7 +105,7 @@ namespace BridgeControlPanel.Tests
 
         private static string SaveAs(MainFormHarness app, ExportDialog dialog, string name)
         {
-            return SaveAs(app, Field<SaveFileDialog>(dialog, "saveExportDialog"), name, () => Press(dialog, "buttonSave_Click"));
+            return SaveAs(app, Field<SaveFileDialog>(dialog, "saveExportDialog"), name, () => Click(dialog, "buttonSave_Click"));
         }
 
         /// <summary>Reads a saved picture and deletes it (no picture is left for a file dialog to show).</summary>
@@ -201,13 +192,13 @@ namespace BridgeControlPanel.Tests
                     Field<CheckBox>(dialog, "checkBoxMonochrome").Checked = true;
                     greyBmp = SaveAs(app, dialog, "grey.bmp");
                     Clipboard.Clear();
-                    Press(dialog, "buttonCopy_Click");
+                    Click(dialog, "buttonCopy_Click");
                     Assert.True(Clipboard.ContainsImage());
 
                     Field<TabControl>(dialog, "tabControlExportDialog").SelectedIndex = 1;
                     Field<CheckBox>(dialog, "checkBoxHeader").Checked = true;
                     text = SaveAs(app, dialog, "data.txt");
-                    Press(dialog, "buttonSend_Click");
+                    Click(dialog, "buttonSend_Click");
                     Field<RadioButton>(dialog, "radioButtonExcel").Checked = true;
                     excel = SaveAs(app, dialog, "data.xls");
                 });
@@ -266,7 +257,7 @@ namespace BridgeControlPanel.Tests
                         Field<CheckBox>(dialog, "checkBoxHeader").Checked = c.Header;
                         Field<CheckBox>(dialog, "checkBoxPointIndex").Checked = c.Index;
                         Field<ComboBox>(dialog, "comboBoxSeries").SelectedIndex = c.Series;
-                        Press(dialog, "buttonCopy_Click");
+                        Click(dialog, "buttonCopy_Click");
                         Assert.Equal(c.Copied.Replace("\n", Environment.NewLine), Clipboard.GetText());
                     }
                 });

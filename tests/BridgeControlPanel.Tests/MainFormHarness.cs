@@ -53,7 +53,23 @@ namespace BridgeControlPanel.Tests
 
         public T Get<T>(string field)
         {
-            return (T)typeof(MainForm).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Form);
+            return Field<T>(Form, field);
+        }
+
+        /// <summary>
+        /// A private field of a window or dialog.
+        /// </summary>
+        public static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+        }
+
+        /// <summary>
+        /// Runs a Click handler of a window or dialog, as its control does.
+        /// </summary>
+        public static void Click(object owner, string handler)
+        {
+            owner.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(owner, new object[] { owner, EventArgs.Empty });
         }
 
         public object Call(string method, params object[] args)

@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 using USBtoI2C;
 using Xunit;
+using static BridgeControlPanel.Tests.MainFormHarness;
 
 namespace BridgeControlPanel.Tests
 {
@@ -18,11 +19,6 @@ namespace BridgeControlPanel.Tests
     [Collection("MainForm")]
     public class SettingsJobTests
     {
-        private static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-        }
-
         /// <summary>Moves to a cell, which starts editing it (Mono's grid at times drops the first move).</summary>
         private static void Select(DataGridView grid, string column, int row)
         {
