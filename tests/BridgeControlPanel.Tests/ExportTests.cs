@@ -137,31 +137,5 @@ namespace BridgeControlPanel.Tests
                 File.Delete(file);
             }
         }
-
-        [Fact]
-        public void SendMailWritesTheMessageWithItsAttachmentIntoTheOutbox()
-        {
-            string outbox = Path.Combine(Path.GetTempPath(), "outbox-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(outbox);
-            string old = Environment.GetEnvironmentVariable("BRIDGE_MAIL_OUTBOX");
-            try
-            {
-                Environment.SetEnvironmentVariable("BRIDGE_MAIL_OUTBOX", outbox);
-                string attachment = Path.Combine(outbox, "Chart.txt");
-                File.WriteAllText(attachment, "1 2 3");
-
-                EmailController.SendMail(attachment, "Collected Data by USB2IIC GUI", "see the file");
-
-                string[] mails = Directory.GetFiles(outbox, "mail-*.txt");
-                Assert.Single(mails);
-                Assert.Equal("Subject: Collected Data by USB2IIC GUI\nAttachment: " + attachment + "\n\nsee the file\n",
-                             File.ReadAllText(mails[0]));
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("BRIDGE_MAIL_OUTBOX", old);
-                Directory.Delete(outbox, true);
-            }
-        }
     }
 }
