@@ -987,10 +987,7 @@ namespace USBtoI2C
             CLexemAnalizer lineAnalizer = new CLexemAnalizer(CLexemIT);
             lineAnalizer.SetCommandLine(linesRtb[LineNumber], LineNumber);
             lineAnalizer.StripCommand(g_VarStruct);
-            int n = CLexemIT.LexemTable.Count;
-            if (n > 1 && CLexemIT.LexemTable[n - 1].LexType == LexemType.SCRIPT_COMMENT)
-                n--;
-            return n > 0 && CLexemIT.LexemTable[n - 1].LexType == LexemType.SCRIPT_MSG;
+            return CLexemIT.RunsOn();
         }
 
         /// <summary>

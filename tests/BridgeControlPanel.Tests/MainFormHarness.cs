@@ -72,18 +72,12 @@ namespace BridgeControlPanel.Tests
             owner.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(owner, new object[] { owner, EventArgs.Empty });
         }
 
-        public object Call(string method, params object[] args)
-        {
-            MethodInfo m = typeof(MainForm).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            return m.Invoke(Form, args);
-        }
-
         /// <summary>
         /// Clicks a button, menu item or list as the user does (its Click handler).
         /// </summary>
         public void Click(string handler)
         {
-            Call(handler, Form, EventArgs.Empty);
+            Click(Form, handler);
             Pump(100);
         }
 

@@ -169,13 +169,13 @@ namespace I2C_ScriptEngine
 
                 // Lines are grouped into commands as the editor does: a command runs on to the next line
                 // while its last lexem (but a comment after it) is a message; a blank or comment line ends it.
-                if (before > 0 && (added == 0 || (added == 1 && Last(table, 0).LexType == LexemType.SCRIPT_COMMENT)))
+                if (before > 0 && (added == 0 || (added == 1 && table.LexemTable[before].LexType == LexemType.SCRIPT_COMMENT)))
                 {
                     if (added == 1)
                         table.RemoveAt(table.LexemTable.Count - 1);
                     error = CompileGroup(table, syntax, commands, firstLines, lastLines);
                 }
-                else if (added > 0 && !RunsOn(table))
+                else if (added > 0 && !table.RunsOn())
                     error = CompileGroup(table, syntax, commands, firstLines, lastLines);
             }
             if (error == null && table.LexemTable.Count > 0)
@@ -203,20 +203,6 @@ namespace I2C_ScriptEngine
             LineCompiledHandler handler = OnLineCompiled;
             if (handler != null)
                 handler(total, line, false);
-        }
-
-        private static Lexem Last(CLexemTable table, int back)
-        {
-            return table.LexemTable[table.LexemTable.Count - 1 - back];
-        }
-
-        private static bool RunsOn(CLexemTable table)
-        {
-            Lexem last = Last(table, 0);
-            if (last.LexType == LexemType.SCRIPT_MSG)
-                return true;
-            return table.LexemTable.Count >= 2 && last.LexType == LexemType.SCRIPT_COMMENT
-                && Last(table, 1).LexType == LexemType.SCRIPT_MSG && Last(table, 1).LNumber == last.LNumber;
         }
 
         /// <summary>

@@ -65,6 +65,19 @@ namespace I2C_ScriptEngine
             endLine = LexemTable[LexemTable.Count - 1].LNumber;
             return true;
         }
+
+        /// <summary>
+        /// True when the table ends with a message (address, data, x, variable), or with one and a comment
+        /// on its line: the command runs on to the next line.
+        /// </summary>
+        public bool RunsOn()
+        {
+            int n = LexemTable.Count;
+            if (n > 0 && LexemTable[n - 1].LexType == LexemType.SCRIPT_MSG)
+                return true;
+            return n >= 2 && LexemTable[n - 1].LexType == LexemType.SCRIPT_COMMENT
+                && LexemTable[n - 2].LexType == LexemType.SCRIPT_MSG && LexemTable[n - 2].LNumber == LexemTable[n - 1].LNumber;
+        }
     }
 
     /// <summary>
