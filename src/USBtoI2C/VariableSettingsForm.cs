@@ -1068,7 +1068,7 @@ namespace USBtoI2C
         {
 
             // EMPTY CHECK
-            if (currentValue == null) return -1;
+            if (currentValue == null || currentValue.Equals("")) return -1;
 
             char chr;
             string str = currentValue as string;

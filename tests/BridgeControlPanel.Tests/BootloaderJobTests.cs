@@ -5,6 +5,8 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
+using I2C_ScriptEngine;
+using PP_COM_Wrapper;
 using USBtoI2C;
 using Xunit;
 using static BridgeControlPanel.Tests.MainFormHarness;
@@ -166,6 +168,51 @@ namespace BridgeControlPanel.Tests
                     Assert.True(aborted);
                     Assert.InRange(progress.Value, 1, 1999);
                     Assert.NotEqual("SUCCEEDED", Field<ToolStripStatusLabel>(dialog, "tsLabel").Text);
+                });
+            }
+        }
+
+        [Fact]
+        public void AbortBetweenTwoRecordsEndsStoppedWithTheRecordsSentSoFar()
+        {
+            using (MainFormHarness app = new MainFormHarness("bridge " + MainFormHarness.Bridge + "\nslave 50\n"))
+            {
+                app.ConnectAndPower();
+                Bootloader(app, Dld(2000), dialog =>
+                {
+                    ProgressBar progress = Field<ProgressBar>(dialog, "pbDownload");
+                    CScriptEngine engine = Field<CScriptEngine>(dialog, "ScriptEngine");
+                    int records = -1;
+                    // Abort is pressed once a record has ended: in the dialog's end of its run (the engine is
+                    // past its last stop check) or after the run, before the next record starts.
+                    Action abort = null;
+                    abort = () =>
+                    {
+                        if (engine.IsActive() && !new System.Diagnostics.StackTrace().ToString().Contains("_ExecutionDone"))
+                            dialog.BeginInvoke(abort);
+                        else
+                        {
+                            records = progress.Value;
+                            Click(dialog, "bDownload_Click");
+                        }
+                    };
+                    Download(app, dialog, open =>
+                    {
+                        if (open == dialog && records == -1 && progress.Value > 0)
+                        {
+                            records = 0;
+                            dialog.BeginInvoke(abort);
+                        }
+                    });
+                    Assert.Equal("Stopped FAIL", Status(dialog));
+                    Assert.InRange(records, 1, 1999);
+                    Assert.Equal(records, progress.Value);
+                    PSoCProgrammerCOM_ObjectClass pp = Field<PSoCProgrammerCOM_ObjectClass>(dialog, "pp");
+                    object data;
+                    string error;
+                    pp.I2C_SendData(0x50, new byte[] { 0 }, false, out data, out error);
+                    pp.I2C_ReadData(0x50, 2, true, out data, out error);
+                    Assert.Equal(new byte[] { 1, (byte)((records - 1) >> 8), (byte)(records - 1) }, data);
                 });
             }
         }

@@ -159,6 +159,7 @@ namespace BridgeControlPanel.Tests
                     MaskedTextBox min = Field<MaskedTextBox>(dialog, "maskedTextBoxMin");
                     app.Answer(() =>
                     {
+                        Type(vars, "ColVarName", 7, "");
                         Type(vars, "ColVarName", 7, "8x");
                         Type(vars, "ColVarName", 7, "key1");
                         // Mono's grid parses a typed text to the type of the cell's value (a double here) and
@@ -168,6 +169,7 @@ namespace BridgeControlPanel.Tests
                         Type(vars, "ColScale", 7, "abc");
                         Type(vars, "ColOffset", 7, "-x");
                         Field<TabControl>(dialog, "tabControl").SelectedIndex = 1;
+                        Type(flags, "FlagName", 1, "");
                         Type(flags, "FlagName", 1, "gf0");
                         Type(flags, "BitMask", 0, "XYZ");
                         Type(flags, "BitMask", 1, "123456789");
@@ -183,10 +185,12 @@ namespace BridgeControlPanel.Tests
 
                 string[] refusals =
                 {
+                    "Not correct syntax of variable: \r\nValue is empty!",
                     "Not correct syntax of variable: \r\nFirst character is not valid!",
                     "Such variable already exists in the list!",
                     "Not correct syntax!\r\nIt must be numeric formatted value.",
                     "Not correct syntax!\r\nIt must be numeric formatted value.",
+                    "Not correct syntax of variable: \r\nValue is empty!",
                     "Such variable already exists in the list!",
                     "Not correct syntax!\r\nIt must be hex formatted value.",
                     "Too long BitMask value!",

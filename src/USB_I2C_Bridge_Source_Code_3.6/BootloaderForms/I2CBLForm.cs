@@ -480,6 +480,8 @@ namespace USBtoI2C
                         while (ScriptEngine.IsActive())
                             Application.DoEvents();
                 }
+                if (aborted && SUCCEEDED(ScriptEngine.GetLastResult()))
+                    _ExecutionDone(-100, "Stopped");
                 SetBusyBLState(false);
             }
             else
