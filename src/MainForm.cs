@@ -20,6 +20,8 @@ namespace USBtoI2C
     public partial class MainForm : Form, IActions, ICache, IMessageFilter
     {
 		//---------------------------[ private ]--------------------------------
+        private Font boldFont = new Font("Courier New", 12, FontStyle.Bold);
+        private Font italicFont = new Font("Courier New", 12, FontStyle.Italic);
 
         //================ Control's Repainting ==================================
         #region Control update
@@ -207,9 +209,14 @@ namespace USBtoI2C
             Pen pen = new Pen(colorTL);
             g.DrawLine(pen, 0, 0, r.Right, 0);
             g.DrawLine(pen, 0, 0, 0, r.Bottom);
+            pen.Dispose();
             pen = new Pen(colorRB);
             g.DrawLine(pen, r.Right - 1, r.Bottom - 1, 0, r.Bottom - 1);
             g.DrawLine(pen, r.Right - 1, r.Bottom - 1, r.Right - 1, 0);
+            pen.Dispose();
+            stringFormat.Dispose();
+            brushText.Dispose();
+            brush.Dispose();
         }
         protected void toolStripStatusLabelBridgeNumber_Paint(object sender, PaintEventArgs e)
         {
@@ -419,7 +426,8 @@ namespace USBtoI2C
 
         private void listToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            actList();
+            if(ShowWarningPrompt() == DialogResult.Yes)
+                actList();
         }
 
         private void stopToolStripMenuItem_Click(object sender, EventArgs e)
@@ -667,6 +675,7 @@ namespace USBtoI2C
                     case ".BMP":
                         chart.DrawToBitmap(width, height, ref ChartBM);
                         ChartBM.Save(fileName, ImageFormat.Bmp);
+                        ChartBM.Dispose();
                         break;
                     case ".EMF":
                         if (saveWaveDialog.FilterIndex == 2)
@@ -701,7 +710,7 @@ namespace USBtoI2C
             {
                 Check_CTRL_ENTER = true;
                 richTextBoxInput.SelectionColor = Color.Black;
-                richTextBoxInput.SelectionFont = new Font("Courier New", 12, FontStyle.Bold);
+                richTextBoxInput.SelectionFont = boldFont;
             }
             else if (e.KeyCode == Keys.Return)
             {
@@ -804,7 +813,7 @@ namespace USBtoI2C
 
                     if (lt == LexemType.SCRIPT_KEY_WORD)//  Blue
                     {
-                        richTextBoxInput.SelectionFont = new Font("Courier New", 12, FontStyle.Bold);
+                        richTextBoxInput.SelectionFont = boldFont;
                         richTextBoxInput.SelectionColor = Color.Blue;
                     }
                     else
@@ -812,12 +821,12 @@ namespace USBtoI2C
                         if (lt == LexemType.SCRIPT_COMMENT && lSyntax != LexemType.SCRIPT_KEY_WORD)
                         {
                             richTextBoxInput.SelectionColor = Color.Green;
-                            richTextBoxInput.SelectionFont = new Font("Courier New", 12, FontStyle.Italic);
+                            richTextBoxInput.SelectionFont = italicFont;
                         }
                         else if (lSyntax == LexemType.SCRIPT_KEY_WORD)
                         {
                             richTextBoxInput.SelectionLength = end_index - (richTextBoxInput.SelectionStart - cu_start);
-                            richTextBoxInput.SelectionFont = new Font("Courier New", 12, FontStyle.Bold);
+                            richTextBoxInput.SelectionFont = boldFont;
                             richTextBoxInput.SelectionColor = Color.Red;
                             return;
                         }
@@ -945,7 +954,7 @@ namespace USBtoI2C
                     richTextBoxInput.SelectionStart = commaIndex;
                     richTextBoxInput.SelectionLength = 1;
                     richTextBoxInput.SelectionColor = Color.Black;
-                    richTextBoxInput.SelectionFont = new Font("Courier New", 12, FontStyle.Bold);
+                    richTextBoxInput.SelectionFont = boldFont;
                 }
                 else return;
             }
@@ -971,7 +980,7 @@ namespace USBtoI2C
 
             richTextBoxInput.SelectAll();
             richTextBoxInput.SelectionColor = Color.Black;
-            richTextBoxInput.SelectionFont = new Font("Courier New", 12, FontStyle.Bold);
+            richTextBoxInput.SelectionFont = boldFont;
             ProcessAllCommands();
 
             RestoreCurrent(CurrentSelectionStart, CurrentSelectionLength);
@@ -1031,7 +1040,7 @@ namespace USBtoI2C
             int start = richTextBoxInput.GetFirstCharIndexFromLine(StartLine);
             richTextBoxInput.Select(start, richTextBoxInput.GetFirstCharIndexFromLine(EndLine) + linesRtb[EndLine].Length - start);
             richTextBoxInput.SelectionColor = Color.Black;
-            richTextBoxInput.SelectionFont = new Font("Courier New", 12, FontStyle.Bold);
+            richTextBoxInput.SelectionFont = boldFont;
             RedrawCommand();
         }
 

@@ -673,7 +673,7 @@ namespace USBtoI2C
             PersistantData.SetBottom(wp.normalPosition.Bottom);
             PersistantData.SetRight(wp.normalPosition.Right);
 
-            if (wp.flags == Win32.WPF_RESTORETOMAXIMIZED)
+            if (wp.showCmd == 3 || (wp.flags & Win32.WPF_RESTORETOMAXIMIZED) != 0)
                 PersistantData.SetMaximized(3);
             else
                 PersistantData.SetMaximized(1);

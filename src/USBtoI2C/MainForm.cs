@@ -138,7 +138,7 @@ namespace USBtoI2C
 		private ToolStripProgressBar tsBuildPrBar;
 		private ToolStripStatusLabel tsStatusLable;
 
-		[DllImport("user32.dll")]
+		[DllImport("user32.dll", CharSet = CharSet.Auto)]
 		private static extern bool SetWindowText(IntPtr hWnd, StringBuilder lpString);
 
 		[DllImport("user32.dll", CharSet = CharSet.Auto, SetLastError = true)]
@@ -289,6 +289,7 @@ namespace USBtoI2C
 			{
 				err = "Failed to enumerate I2C devices";
 				logSystem.AppendTextToLog(err);
+				return;
 			}
 			else
 			{
@@ -461,8 +462,8 @@ namespace USBtoI2C
 		public void actFileName()
 		{
 			bool isCliced = false;
-			if (GetPath(saveBurstFileNameDialog.InitialDirectory) != "")
-				saveBurstFileNameDialog.InitialDirectory = GetSaveBustFileNamePath();
+			if (GetPath(GetSaveBustFileNamePath()) != "")
+				saveBurstFileNameDialog.InitialDirectory = GetPath(GetSaveBustFileNamePath());
 			saveBurstFileNameDialog.FileName = GetSaveBustFileNamePath();
 			if (saveBurstFileNameDialog.ShowDialog() == DialogResult.OK)
 				isCliced = true;

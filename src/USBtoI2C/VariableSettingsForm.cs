@@ -694,7 +694,7 @@ namespace USBtoI2C
 
             for (int i = 1; i <= 32; i++)
             {
-                dataGridViewVariables.Rows.Add();
+                cell_num = dataGridViewVariables.Rows.Add();
                 dataGridViewVariables.Rows[cell_num].Height = 22;
                 dataGridViewVariables.Rows[cell_num].Resizable = DataGridViewTriState.False;
                 cell_num = dataGridViewVariables.Rows.Count - 1;
@@ -713,7 +713,7 @@ namespace USBtoI2C
             int cell_num = 0;
             for (int i = 1; i <= 16; i++)
             {
-                dataGridViewFlags.Rows.Add();
+                cell_num = dataGridViewFlags.Rows.Add();
                 dataGridViewFlags.Rows[cell_num].Height = 22;
                 dataGridViewFlags.Rows[cell_num].Resizable = DataGridViewTriState.False;
                 cell_num = dataGridViewFlags.Rows.Count - 1;
@@ -787,7 +787,7 @@ namespace USBtoI2C
             VariableName.Items.Clear();
             for (int i = 1; i <= varStruct.VarSettings.Count; i++)
             {
-                dataGridViewVariables.Rows.Add();
+                cell_num = dataGridViewVariables.Rows.Add();
                 dataGridViewVariables.Rows[cell_num].Height = 22;
                 dataGridViewVariables.Rows[cell_num].Resizable = DataGridViewTriState.False;
                 cell_num = dataGridViewVariables.Rows.Count - 1;
@@ -814,7 +814,7 @@ namespace USBtoI2C
             dataGridViewFlags.Rows.Clear();
             for (int i = 1; i <= varStruct.FlagsSettings.Count; i++)
             {
-                dataGridViewFlags.Rows.Add();
+                cell_num = dataGridViewFlags.Rows.Add();
                 dataGridViewFlags.Rows[cell_num].Height = 22;
                 dataGridViewFlags.Rows[cell_num].Resizable = DataGridViewTriState.False;
                 cell_num = dataGridViewFlags.Rows.Count - 1;
@@ -953,6 +953,7 @@ namespace USBtoI2C
                 if (cb.DrawMode != DrawMode.OwnerDrawFixed)
                 {
                     cb.DrawMode = DrawMode.OwnerDrawFixed;
+                    cb.DrawItem -= new DrawItemEventHandler(cb_DrawItem);
                     cb.DrawItem += new DrawItemEventHandler(cb_DrawItem);
                 }
                 else return;
@@ -968,7 +969,8 @@ namespace USBtoI2C
                 // рисуем каждый элемент своим цветом и выводим справа рядом цвет
                 e.DrawBackground();
                 Color col = StringToColor(cb.Items[e.Index].ToString());
-                e.Graphics.FillRectangle(new SolidBrush(col), e.Bounds.X, e.Bounds.Y, e.Bounds.Height, e.Bounds.Height);
+                using (SolidBrush brush = new SolidBrush(col))
+                    e.Graphics.FillRectangle(brush, e.Bounds.X, e.Bounds.Y, e.Bounds.Height, e.Bounds.Height);
                 StrColor = col.Name.ToString();
                 if(StrColor == "ffff0001") StrColor = "Red";
                 e.Graphics.DrawString(StrColor, e.Font, Brushes.Black, e.Bounds.X + e.Bounds.Height + 2, e.Bounds.Y);

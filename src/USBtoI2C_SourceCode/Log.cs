@@ -209,7 +209,7 @@ namespace USBtoI2C
             if (logMode == LogMode.REPEAT || logMode == LogMode.TOFILE)
             {
                 PumpingQueue();
-                if (rateMeter.timeCount == 20)
+                if (rateMeter.timeCount >= 20)
                 {
                     long rate = rateMeter.GetCurrentRate();
                     UpdateStatusStripInfo("Ct=" + rateMeter.totalSamples + " Rate=" + rate + " smp/s");

@@ -248,10 +248,15 @@ namespace USBtoI2C
             Pen pen = new Pen(colorTL);
             g.DrawLine(pen, 0, 0, r.Right, 0);
             g.DrawLine(pen, 0, 0, 0, r.Bottom);
+            pen.Dispose();
 
             pen = new Pen(colorRB);
             g.DrawLine(pen, r.Right - 1, r.Bottom - 1, 0, r.Bottom - 1);
             g.DrawLine(pen, r.Right - 1, r.Bottom - 1, r.Right - 1, 0);
+            pen.Dispose();
+            stringFormat.Dispose();
+            foreColor.Dispose();
+            bgBrush.Dispose();
         }
 
         #endregion
@@ -353,7 +358,12 @@ namespace USBtoI2C
             Int32 hr;
             string strError = "";
 
-            GetDeviceList(out devices, out strError);
+            if (!GetDeviceList(out devices, out strError))
+            {
+                MessageBox.Show("Failed to enumerate I2C devices!\r\n" + strError, "Error!",
+                    MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return -3;
+            }
 
             if (devices == null || devices.Length == 0)
             {

@@ -175,7 +175,16 @@ namespace USBtoI2C
             int[] pixels = ReadPixels(bmp);
             Bitmap result = new Bitmap(width, bmp.Height, format);
             byte[] row = new byte[width * bytesPerPixel];
-            BitmapData data = result.LockBits(new Rectangle(0, 0, width, bmp.Height), ImageLockMode.WriteOnly, format);
+            BitmapData data;
+            try
+            {
+                data = result.LockBits(new Rectangle(0, 0, width, bmp.Height), ImageLockMode.WriteOnly, format);
+            }
+            catch
+            {
+                result.Dispose();
+                throw;
+            }
             try
             {
                 for (int y = 0; y < bmp.Height; y++)

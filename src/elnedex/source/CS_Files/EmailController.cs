@@ -12,6 +12,8 @@ namespace USBtoI2C
     {
         private const int MAPI_LOGON_UI = 0x00000001;
         private const int MAPI_DIALOG = 0x00000008;
+        private const int SUCCESS_SUCCESS = 0;
+        private const int MAPI_USER_ABORT = 1;
 
         /// <summary>
         /// Simple MAPI MapiMessage (MAPI.h); ULONG and FLAGS are 32 bits.
@@ -51,7 +53,7 @@ namespace USBtoI2C
         private static extern int MAPISendMail(IntPtr session, IntPtr uiParam, MapiMessage message, int flags, int reserved);
 
         /// <summary>
-        /// Opens the mail program's send dialog with the file at path attached.
+        /// Opens the mail program's send dialog with the file at path attached; throws when it cannot.
         /// </summary>
         public static void SendMail(string path, string subject, string body)
         {
@@ -69,7 +71,9 @@ namespace USBtoI2C
                 message.noteText = body;
                 message.fileCount = 1;
                 message.files = files;
-                MAPISendMail(IntPtr.Zero, IntPtr.Zero, message, MAPI_LOGON_UI | MAPI_DIALOG, 0);
+                int hr = MAPISendMail(IntPtr.Zero, IntPtr.Zero, message, MAPI_LOGON_UI | MAPI_DIALOG, 0);
+                if (hr != SUCCESS_SUCCESS && hr != MAPI_USER_ABORT)
+                    throw new InvalidOperationException("The mail program could not open the message (MAPI error " + hr + ").");
             }
             finally
             {

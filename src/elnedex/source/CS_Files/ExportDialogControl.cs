@@ -1088,6 +1088,7 @@ namespace USBtoI2C
         {
             Bitmap bmp = new Bitmap(1, 1);
             chart.DrawToBitmap(bmpParams.width, bmpParams.height, ref bmp);
+            Bitmap rendered = bmp;
 
             if (bmpParams.fMonochrome)
             {
@@ -1123,6 +1124,8 @@ namespace USBtoI2C
                         break;
                 }
             }
+            if (bmp != rendered)
+                rendered.Dispose();
             return bmp;
         }
         private Metafile SaveToMetafile(PictureParams wmfParams)
@@ -1146,6 +1149,7 @@ namespace USBtoI2C
                     {
                         Bitmap bmp = SaveToBitmap(GetPictureParams());
                         bmp.Save(FileName, ImageFormat.Bmp);
+                        bmp.Dispose();
                     }
                     break;
                 case PictureFormat.METAFILE:
@@ -1163,6 +1167,8 @@ namespace USBtoI2C
             IntPtr mfHandle = mf.GetHenhmetafile();
             IntPtr enhMetafile = CopyEnhMetaFile(mfHandle, fileName);
             DeleteEnhMetaFile(enhMetafile);
+            DeleteEnhMetaFile(mfHandle);
+            mf.Dispose();
         }
         private void SaveEmfToFile(string fileName)
         {
@@ -1285,7 +1291,7 @@ namespace USBtoI2C
                 {
                     str += del + quotes + g_VarStruct.VarSettings[Params.indexes[i]].VariableName + quotes;
                 }
-                sb.AppendFormat(str);
+                sb.Append(str);
             }
             for (int j = 0; j < collData.dt.Rows.Count; j++)
             {
@@ -1296,28 +1302,28 @@ namespace USBtoI2C
                     sNewLine = Environment.NewLine;
                 if (Params.pointIndex)
                 {
-                    sb.AppendFormat(sNewLine);
-                    sb.AppendFormat(j.ToString());
+                    sb.Append(sNewLine);
+                    sb.Append(j.ToString());
                 }
                 else
                 {
-                    sb.AppendFormat(sNewLine);
+                    sb.Append(sNewLine);
                 }
                 if (Params.pointIndex)
                 {
-                    sb.AppendFormat(del);
-                    sb.AppendFormat(collData.dtX[j].ToString());
+                    sb.Append(del);
+                    sb.Append(collData.dtX[j].ToString());
                 }
                 else
                 {
-                    sb.AppendFormat(collData.dtX[j].ToString());
+                    sb.Append(collData.dtX[j].ToString());
                 }
                 for (int i = 0; i < Params.indexes.Length; i++)
                 {
                     int k = Params.indexes[i];
                     int l = aux[k] + 1;
-                    sb.AppendFormat(del);
-                    sb.AppendFormat(collData.dt.Rows[j][l].ToString());
+                    sb.Append(del);
+                    sb.Append(collData.dt.Rows[j][l].ToString());
                 }
             }
             str = sb.ToString();
@@ -1465,6 +1471,7 @@ namespace USBtoI2C
                     Bitmap bmp = SaveToBitmap(bmpParams);
                     path += "bmp";
                     bmp.Save(path, ImageFormat.Bmp);
+                    bmp.Dispose();
                     break;
                 case PictureFormat.METAFILE:
                     Metafile mf = SaveToMetafile(bmpParams);
@@ -1472,6 +1479,8 @@ namespace USBtoI2C
                     IntPtr mfHandle = mf.GetHenhmetafile();
                     IntPtr enhMetafile = CopyEnhMetaFile(mfHandle, path);
                     DeleteEnhMetaFile(enhMetafile);
+                    DeleteEnhMetaFile(mfHandle);
+                    mf.Dispose();
                     break;
             }
             SendMail(path);
@@ -1549,7 +1558,7 @@ namespace USBtoI2C
                     delimiter = ',';
                     break;
                 case (3):
-                    delimiter = ';';
+                    delimiter = ':';
                     break;
                 case (4):
                     if (textBox1.Text != "")
