@@ -53,9 +53,9 @@ namespace USBtoI2C
         private static extern int MAPISendMail(IntPtr session, IntPtr uiParam, MapiMessage message, int flags, int reserved);
 
         /// <summary>
-        /// Opens the mail program's send dialog with the file at path attached; throws when it cannot.
+        /// Opens the mail program's send dialog with the file at path attached; false when it cannot.
         /// </summary>
-        public static void SendMail(string path, string subject, string body)
+        public static bool SendMail(string path, string subject, string body)
         {
             MapiFileDesc file = new MapiFileDesc();
             file.position = -1;     // not placed in the body text
@@ -72,8 +72,7 @@ namespace USBtoI2C
                 message.fileCount = 1;
                 message.files = files;
                 int hr = MAPISendMail(IntPtr.Zero, IntPtr.Zero, message, MAPI_LOGON_UI | MAPI_DIALOG, 0);
-                if (hr != SUCCESS_SUCCESS && hr != MAPI_USER_ABORT)
-                    throw new InvalidOperationException("The mail program could not open the message (MAPI error " + hr + ").");
+                return hr == SUCCESS_SUCCESS || hr == MAPI_USER_ABORT;
             }
             finally
             {

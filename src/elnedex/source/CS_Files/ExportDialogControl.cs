@@ -1528,7 +1528,8 @@ namespace USBtoI2C
         }
         private void SendMail(string path)
         {
-            EmailController.SendMail(path, "Collected Data by USB2IIC GUI", " ");
+            if (!EmailController.SendMail(path, "Collected Data by USB2IIC GUI", " "))
+                MessageBox.Show("Can't send the mail!", "Error!", MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
 
         //---------------------------------------------
