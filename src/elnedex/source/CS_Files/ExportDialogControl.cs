@@ -1474,13 +1474,8 @@ namespace USBtoI2C
                     bmp.Dispose();
                     break;
                 case PictureFormat.METAFILE:
-                    Metafile mf = SaveToMetafile(bmpParams);
                     path += "emf";
-                    IntPtr mfHandle = mf.GetHenhmetafile();
-                    IntPtr enhMetafile = CopyEnhMetaFile(mfHandle, path);
-                    DeleteEnhMetaFile(enhMetafile);
-                    DeleteEnhMetaFile(mfHandle);
-                    mf.Dispose();
+                    SaveEmfToFile(path, bmpParams);
                     break;
             }
             SendMail(path);
