@@ -1,1084 +1,867 @@
 using System;
-using System.Windows.Forms;
-using System.Drawing;
-using System.Runtime.InteropServices;
-using Pictures = USBtoI2C.Properties.Resources;
 using System.IO;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
 using System.Drawing.Imaging;
-using Microsoft.Win32;
+using System.Media;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Windows.Forms;
 using I2C_ScriptEngine;
+using Chart;
 using PP_COM_Wrapper;
+
 
 namespace USBtoI2C
 {
-    //**************************************************************************
-    // Main Form
-    //**************************************************************************
-    /// <summary>
-    /// Main Form
-    /// </summary>
-    public partial class MainForm : Form, IActions, ICache, IMessageFilter
+    public partial class MainForm : System.Windows.Forms.Form, IActions, ICache, IMessageFilter
     {
-		//---------------------------[ private ]--------------------------------
-        private Font boldFont = new Font("Courier New", 12, FontStyle.Bold);
-        private Font italicFont = new Font("Courier New", 12, FontStyle.Italic);
+        private System.ComponentModel.IContainer components = null;
+        private byte[] programmerCaps = new byte[6];
+        private string lastConnectedDevice = "";
+        private List<string> lines = new List<string>();
+        private AboutBox theAboutBox = new AboutBox();
+        private ExportDialog theExportDialog = new ExportDialog();
+        private Color colorTL = Color.FromArgb(172, 168, 153);
+        private Color colorRB = Color.White;
+        private ConfigData g_VarStruct = new ConfigData();
+        private System.Windows.Forms.Control ct = new System.Windows.Forms.Control();
 
-        //================ Control's Repainting ==================================
-        #region Control update
+        private List<Lexem> List = new List<Lexem>();
+        private int LinesSize = 0;
+        private bool EmptyRTB = false;
+        public bool Check_CTRL_ENTER = false;
+        public bool Check_DEL_BACKSPACE = false;
 
-        //----------------------------------------
-        /// <summary>
-        /// Update all controls
-        /// </summary>
-        private void UpdateControls()
+        public MainForm()
         {
-            bool fEnable;
-			int idx = -1;
-
-            if (!IsGuiStatusChanged()) return;  //No changes in any GUI component interface
-
-			//NOTE: for Bridge Connected/Not Connected icon only
-			if (guiStatusNow.Connection == Connection.CONNECTED) idx = 0;
-			else idx = 1;
-			buttonConnect.ImageIndex = idx;
-
-            //----- Main -----
-            fEnable = (guiStatusNow.Connection == 0) && (guiStatusNow.Busy == Busy.IDLE);
-            buttonRepeat.Enabled = fEnable;
-			sendRepeatToolStripMenuItem.Enabled = fEnable;
-
-            fEnable = (guiStatusNow.Connection == 0) && (guiStatusNow.Busy == Busy.BUSY);
-            buttonStop.Enabled = fEnable;
-			stopToolStripMenuItem.Enabled = fEnable;
-
-            fEnable = (guiStatusNow.Connection == Connection.CONNECTED);
-            buttonReset.Enabled = fEnable;
-			resetToolStripMenuItem.Enabled = fEnable;
-
-            fEnable = (guiStatusNow.Busy == Busy.IDLE) && (guiStatusNow.Connection == Connection.CONNECTED);
-            buttonList.Enabled = fEnable;
-			listToolStripMenuItem.Enabled =fEnable;
-
-            fEnable = (guiStatusNow.Busy == Busy.IDLE) && (guiStatusNow.Connection == Connection.CONNECTED);
-            buttonSend.Enabled = fEnable;
-			sendToolStripMenuItem.Enabled = fEnable;
-
-            buttonToFile.Enabled = (guiStatusNow.Busy == Busy.IDLE) && (guiStatusNow.Connection == Connection.CONNECTED);
-            buttonFName.Enabled = guiStatusNow.Busy == Busy.IDLE;
-                
-            checkBoxSendAllStrings.Enabled = (guiStatusNow.Busy == Busy.IDLE) && (guiStatusNow.Connection == Connection.CONNECTED);
-            numericUpDownRepeatCount.Enabled = (guiStatusNow.Busy == Busy.IDLE) && (guiStatusNow.Connection == Connection.CONNECTED);
-            numericUpDownScanPeriod.Enabled = (guiStatusNow.Busy == Busy.IDLE) && (guiStatusNow.Connection == Connection.CONNECTED);
-
-			labelRepeatCount.Enabled = (guiStatusNow.Busy == Busy.IDLE) && (guiStatusNow.Connection == Connection.CONNECTED);
-			labelScanPeriod.Enabled = (guiStatusNow.Busy == Busy.IDLE) && (guiStatusNow.Connection == Connection.CONNECTED);
-
-            listBoxBridges.Enabled = (guiStatusNow.Busy == Busy.IDLE);
-            buttonConnect.Enabled = (guiStatusNow.Busy == Busy.IDLE);
-
-            buttonToggle.Enabled = (guiStatusNow.Busy == Busy.IDLE) 
-                                && ((programmerCaps[1] & 0x01) != 0)
-                                && (guiStatusNow.Connection == Connection.CONNECTED);
-
-            //----- Power -----
-			groupBoxPower.Enabled = (guiStatusNow.Connection == 0) && (guiStatusNow.Busy == Busy.IDLE);
-			radioButton5V.Enabled = ((programmerCaps[5] & (int)enumVoltages.VOLTAGE_5V) != 0);
-			radioButton33V.Enabled = ((programmerCaps[5] & (int)enumVoltages.VOLTAGE_3_3V) != 0);
-			radioButton25V.Enabled = ((programmerCaps[5] & (int)enumVoltages.VOLTAGE_2_5V) != 0);
-			radioButton18V.Enabled = ((programmerCaps[5] & (int)enumVoltages.VOLTAGE_1_8V) != 0);
-
-            //----- File menu -----
-			fEnable = (guiStatusNow.Busy == Busy.IDLE);
-			openI2CBLFileToolStripMenuItem.Enabled = fEnable;
-			openFileToolStripMenuItem.Enabled = fEnable;
-			toolStripButtonOpen.Enabled = guiStatusNow.Busy == Busy.IDLE;
-
-			fEnable = (guiStatusNow.Busy == Busy.IDLE);
-			saveSendDataAsToolStripMenuItem.Enabled = fEnable;
-			toolStripButtonSaveAs.Enabled = fEnable;
-
-			fEnable = (guiStatusNow.Busy == Busy.IDLE);
-			saveReceivedDataAsToolStripMenuItem.Enabled = fEnable;
-			toolStripButtonSaveStatusWindow.Enabled = fEnable;
-
-			fEnable = (guiStatusNow.Busy == Busy.IDLE);
-			dataSettingsToolStripMenuItem.Enabled = fEnable;
-			toolStripButtonDefineVariables.Enabled = fEnable;
-
-			fEnable = (guiStatusNow.Busy == Busy.IDLE);
-			toolStripButtonExportCollectedData.Enabled = fEnable;
-			saveOtherToolStripMenuItem.Enabled = fEnable;
-
-			fEnable = (guiStatusNow.Busy == Busy.IDLE);
-			saveWaveformToolStripMenuItem.Enabled = fEnable;
-
-			fEnable = (guiStatusNow.Busy == Busy.IDLE);
-			copyWaveformToolStripMenuItem.Enabled = fEnable;
-
-            //-----  Tools -----
-            fEnable = (guiStatusNow.Busy == Busy.IDLE) && (guiStatusNow.Connection == Connection.CONNECTED);
-			IICSpeed400KToolStripMenuItem.Enabled = fEnable;
-
-            fEnable = (guiStatusNow.Busy == Busy.IDLE) && (guiStatusNow.Connection == Connection.CONNECTED);
-			IICSpeed100KToolStripMenuItem.Enabled = fEnable;
-			
-			fEnable = (guiStatusNow.Busy == Busy.IDLE) && (guiStatusNow.Connection == Connection.CONNECTED);
-			IICSpeed50KToolStripMenuItem.Enabled = fEnable;
-
-			fEnable = (guiStatusNow.Busy == Busy.IDLE) && (guiStatusNow.Connection == Connection.CONNECTED);
-			i2CBootLoaderToolStripMenuItem.Enabled = fEnable;
-
-			toolStripStatusLabelBridgeNumber.Invalidate();
-			toolStripStatusLabelPower.Invalidate();
-
-			//--- Editor's commands --- 
-			fEnable = ((guiStatusNow.TextEdit & TextEdit.SELECTED)==TextEdit.SELECTED)
-					&&((guiStatusNow.TextEdit & TextEdit.TEXT_EDITABLE)==TextEdit.TEXT_EDITABLE)
-                    && guiStatusNow.Busy==Busy.IDLE;
-			cutToolStripMenuItem.Enabled = fEnable;	//Cut
-
-			fEnable = ((guiStatusNow.TextEdit & TextEdit.SELECTED)==TextEdit.SELECTED)
-                    && guiStatusNow.Busy==Busy.IDLE;
-			copyToolStripMenuItem.Enabled = fEnable;//Copy
-			toolStripButtonCopy.Enabled = fEnable;	//Copy
-
-			fEnable = ((guiStatusNow.TextEdit & TextEdit.BUFFER_NOT_EMPTY)==TextEdit.BUFFER_NOT_EMPTY)
-					&&((guiStatusNow.TextEdit & TextEdit.TEXT_EDITABLE)==TextEdit.TEXT_EDITABLE)
-                    && guiStatusNow.Busy==Busy.IDLE;
-			toolStripButtonPaste.Enabled = fEnable;	//Paste
-			pasteToolStripMenuItem.Enabled = fEnable;	//Paste
-
-			fEnable = ((guiStatusNow.TextEdit & TextEdit.TEXT_NOT_EMPTY)==TextEdit.TEXT_NOT_EMPTY)
-                    && guiStatusNow.Busy==Busy.IDLE;
-			selectAllToolStripMenuItem.Enabled = fEnable;//SelectAll (Edit menu)
-			toolStripButtonSelectAll.Enabled = fEnable;//SelectAll (ToolStrip)
-			selectAllToolStripMenu.Enabled = fEnable;//SelectAll (Command menu)
-			selectAllOutToolStripMenu.Enabled = fEnable;//SelectAll (Out menu)
-
-			fEnable = ((guiStatusNow.TextEdit & TextEdit.TEXT_NOT_EMPTY)==TextEdit.TEXT_NOT_EMPTY) 
-					&& !((guiStatusNow.TextEdit & TextEdit.TEXT_EDITABLE)==TextEdit.TEXT_EDITABLE);
-			clearMemoToolStripMenuItem.Enabled = fEnable;	//Clear IN (Edit menu)
-			toolStripButtonClearStatusWindow.Enabled = fEnable;	//Clear IN (ToolStrip)
-
-			insertCommandToolStripMenu.Enabled = guiStatusNow.Busy == Busy.IDLE; //Commands list
-
-			fEnable = ((guiStatusNow.TextEdit & TextEdit.TEXT_NOT_EMPTY)==TextEdit.TEXT_NOT_EMPTY)
-				&& guiStatusNow.Busy==Busy.IDLE;
-			clearWindowToolStripMenu.Enabled = fEnable; //Clear IN (Command menu)
-
-			fEnable = ((guiStatusNow.TextEdit & TextEdit.TEXT_NOT_EMPTY) == TextEdit.TEXT_NOT_EMPTY);
-			clearWindowOutToolStripMenuItem.Enabled = fEnable;			//Clear out (Out menu)
-
-			richTextBoxInput.ReadOnly = guiStatusNow.Busy==Busy.BUSY;
-
-            guiStatusNow.CopyTo(ref guiStatusPrev);
+            InitializeComponent();
         }
-        //----------------------------------------
-        #endregion
 
-        //================ SB button PAINTING ====================================
-        #region PBN
-        private Rectangle GetRepaintRectangleOfSB(object sender, Rectangle clipRect)
+        private void InitStruct(ref ConfigData varStruct)
         {
-            Rectangle res = new Rectangle();
-            try
+            for (int i = 0; i < 32; i++)
             {
-                int width = (sender as ToolStripStatusLabel).Size.Width;
-                int height = (sender as ToolStripStatusLabel).Size.Height;
-                
-                res.Size = new Size(width, height);
-                res.Location = new Point(0, 0);
+                varStruct.VarSettings.Add(new VariableSettings());
+                if (i < 16)
+                    varStruct.FlagsSettings.Add(new FlagSettings());
             }
-            catch
-            {
-                res = clipRect;
-            }
-
-            return res;
         }
-        private void DrawStatusBarButton(Graphics g, Rectangle r, Color c, Font f, String text)
-        {
-            SolidBrush brush = new SolidBrush(c);
-            g.FillRectangle(brush, 0, 0, r.Right, r.Bottom);
-            SolidBrush brushText = new SolidBrush(Color.Black);
-            StringFormat stringFormat = new StringFormat();
-            stringFormat.Alignment = StringAlignment.Center;
-            stringFormat.LineAlignment = StringAlignment.Center;
-            g.DrawString(text, f, brushText, r, stringFormat);
 
-            Pen pen = new Pen(colorTL);
-            g.DrawLine(pen, 0, 0, r.Right, 0);
-            g.DrawLine(pen, 0, 0, 0, r.Bottom);
-            pen.Dispose();
-            pen = new Pen(colorRB);
-            g.DrawLine(pen, r.Right - 1, r.Bottom - 1, 0, r.Bottom - 1);
-            g.DrawLine(pen, r.Right - 1, r.Bottom - 1, r.Right - 1, 0);
-            pen.Dispose();
-            stringFormat.Dispose();
-            brushText.Dispose();
-            brush.Dispose();
-        }
-        protected void toolStripStatusLabelBridgeNumber_Paint(object sender, PaintEventArgs e)
+        private static Boolean SUCCEEDED(Int32 hr)
         {
-            Color c;
-            string NodeText;
-            if (guiStatusNow.Connection == Connection.CONNECTED)
-            {
-                c = Color.Lime;
-                NodeText = "Connected";
-            }
+            return (hr >= 0);
+        }
+
+        private System.Windows.Forms.RichTextBox GetActiveTextBox()
+        {
+            if (richTextBoxInput.Focused) return richTextBoxInput;
+            else if (richTextBoxOutput.Focused) return richTextBoxOutput;
+            else if (rtbDataCollector.Focused) return rtbDataCollector;
+            else return null;
+        }
+
+        private string GetVarCommand(int size, string varName)
+        {
+            String s = "";
+            if (size == 1) return "@" + varName;
             else
             {
-                c = Color.Red;
-                NodeText = "Not Connected";
-            }
-            Rectangle r = GetRepaintRectangleOfSB(sender, e.ClipRectangle);
-            DrawStatusBarButton(e.Graphics, r, c, toolStripStatusLabelBridgeNumber.Font, NodeText);
-        }
-        protected void toolStripStatusLabelPower_Paint(object sender, PaintEventArgs e)
-        {
-            Color c;
-            string PowerText;
+                for (int i = (size - 1); i >= 0; i--)
+                    s += "@" + i + varName + " ";
 
-            if (guiStatusNow.Power == Power.POWERED)
-            {
-                c = Color.Lime;
-                PowerText = "Powered";
+                return s.Substring(0, s.Length - 1);
             }
-            else if (guiStatusNow.Power == Power.DISABLE)
+        }
+
+        private string GetVarCommandByType(string type, int index)
+        {
+            string s = "";
+            string name = g_VarStruct.VarSettings[index].VariableName;
+            if (type.ToUpper() == "BYTE") s = GetVarCommand(1, name);
+            else if (type.ToUpper() == "INT") s = GetVarCommand(2, name);
+            else if (type.ToUpper() == "LONG INT" || type.ToUpper() == "FLOAT") s = GetVarCommand(4, name);
+            return s;
+        }
+
+        private Boolean IsI2Csupported(string portName)
+        {
+            Int32 retCode;
+
+            retCode = pp.GetProgrammerCapsByName(portName, out object capsArray, out m_sLastError);
+            if (SUCCEEDED(retCode))
             {
-                c = Color.White;
-                PowerText = "----------------";
+                programmerCaps = capsArray as byte[];
+                if ((programmerCaps[4] & (byte)enumProgrammerCaps.I2C) != 0) return true;
+            }
+            return false;
+        }
+
+        private void SearchI2CDevices(string[] ports)
+        {
+            string portName = "";
+            for (int i = 0; i < ports.Length; i++)
+            {
+                portName = ports[i];
+                if (IsI2Csupported(portName))
+                    listBoxBridges.Items.Add(portName);
+            }
+        }
+
+        private Boolean IsPortOpened()
+        {
+            int result;
+            pp.IsPortOpen(out result, out m_sLastError);
+
+            if (result == (int)enumBooleans._false)
+                return false;
+            else
+                return true;
+        }
+
+        private Boolean IsPowered()
+        {
+            Int32 retCode, isPower;
+
+            retCode = pp.GetPower(out isPower, out m_sLastError);
+            if (SUCCEEDED(retCode))
+            {
+                if (isPower != (Int32)enumPower.NO_POWER)
+                    return true;
+                else
+                    return false;
+            }
+            else return false;
+        }
+
+        private Int32 GetSelectedIndexByName(string name)
+        {
+            for (int i = 0; i < listBoxBridges.Items.Count; i++)
+            {
+                if (listBoxBridges.Items[i].ToString() == name) return i;
+            }
+            return -1;
+        }
+
+        Boolean CheckScriptError(RunResult r, Int32 StartIndex)
+        {
+            if (r.result == -2) return false;
+            else if (r.result < 0)
+            {
+                Int32 Row = r.RowPos + StartIndex;
+                Int32 Col = r.ColPos;
+                System.Windows.Forms.MessageBox.Show("Script has syntax error!\r\nFirst error: [Line=" + Row.ToString() + ":Position=" + Col.ToString() + "]", "Error !", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                BuildRunningShow(false);
+                return false;
+            }
+            else return true;
+        }
+
+        private string GenerateScript(Int32 UpIndex, Int32 DownIndex)
+        {
+            int _start = 0, _end = 0;
+            StoreCurrent(ref _start, ref _end);
+
+            string s = "";
+
+            if (richTextBoxInput.Lines.Length == 0)
+                return "";
+
+            int prevLength = richTextBoxInput.SelectionLength;
+
+            int end = richTextBoxInput.GetFirstCharIndexFromLine(DownIndex) + richTextBoxInput.Lines[DownIndex].Length;
+            int start = richTextBoxInput.GetFirstCharIndexFromLine(UpIndex);
+            int length = end - start;
+            if (end < 0 || start < 0) return "";
+            richTextBoxInput.SelectionStart = start;
+            richTextBoxInput.SelectionLength = length;
+            s = richTextBoxInput.SelectedText;
+
+            if (prevLength == 0) richTextBoxInput.SelectionLength = 0;
+            RestoreCurrent(_start, _end);
+
+            return s;
+        }
+
+        private void SetRepeatMode()
+        {
+            guiStatusNow.Busy = Busy.BUSY;
+            guiStatusNow.Connection = Connection.CONNECTED;
+            guiStatusNow.Power = Power.POWERED;
+        }
+
+        private Boolean CheckReadByte(Int32 mode)
+        {
+            if ((mode & (Int32)enumMode.rdByte3) != 0) return true;
+            else return false;
+        }
+
+        private DialogResult ShowWarningPrompt()
+        {
+            DialogResult dr = DialogResult.Yes;
+
+            if (guiStatusNow.Power != Power.POWERED)
+            {
+                dr = MessageBox.Show("Power is not detected. Do you want to continue?", "Warning !!!", MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
+
+                return dr;
             }
             else
+                return dr;
+        }
+
+        private Boolean ShowOutputPrompt()
+        {
+            if (guiStatusNow.Power != Power.POWERED)
             {
-                c = Color.Red;
-                PowerText = "Not Powered";
+                logSystem.AppendTextToLog("Power is not detected.");
+                return true;
             }
-            Rectangle r = GetRepaintRectangleOfSB(sender, e.ClipRectangle);
-            DrawStatusBarButton(e.Graphics, r, c, toolStripStatusLabelPower.Font, PowerText);
-        }
-        #endregion
-
-        //================ HELP menu event handler ===============================
-        #region Help menu event handler
-        private void aboutToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            actAbout();
-        }
-        //---------------------------------------- 
-        #endregion
-
-        //================ Checking for DataDaefinition ==========================
-        #region Checking for DataDaefinition
-
-        private void toolStripButtonDefineVariables_Click(object sender, EventArgs e)
-        {
-            actDataSettings();
+            return false;
         }
 
-        private void dataSettingsToolStripMenuItem_Click(object sender, EventArgs e)
+        private void SetStopMode()
         {
-            actDataSettings();
+            guiStatusNow.Busy = Busy.IDLE;
+            guiStatusNow.Connection = Connection.CONNECTED;
+            guiStatusNow.Power = Power.POWERED;
         }
 
-        private void toolStripButtonExportCollectedData_Click(object sender, EventArgs e)
+        private void CheckEnterInOutRtb()
         {
-            int width = 0;
-            int height = 0;
-
-            GetChartSize(out width, out height);
-            theExportDialog.SetWidthHeight(width, height);
-
-            theExportDialog.ShowDialog();
+            if (richTextBoxOutput.Text.Length != 0)
+                if (richTextBoxOutput.Text[richTextBoxOutput.Text.Length - 1].ToString() != "\n")
+                    richTextBoxOutput.Text += "\r\n";
         }
 
-        private void sdaveOtherToolStripMenuItem_Click(object sender, EventArgs e)
+        private void ClearStatusStripInfo()
         {
-            toolStripButtonExportCollectedData_Click(sender, e);
+            toolStripStatusLabelInfo.Text = "";
         }
 
-        #endregion
+        public void ResetBus()
+        {
+            Int32 retCode;
+            string s = "", comment = "";
 
-        //================ Power block event handlers ==================
-        private void buttonToggle_Click(object sender, EventArgs e)
-        {
-            actTogglePower();
-        }
-
-        //================ Command page event handlers   
-        private void richTextBoxInput_TextChanged(object sender, EventArgs e)
-        {
-            Process();
-            UpdateCaretPos();
-            ShowError();
-        }
-        private void buttonRepeat_Click(object sender, EventArgs e)
-        {
-            actRepeat();
-        }
-        private void buttonStop_Click(object sender, EventArgs e)
-        {
-            actStop();
-        }
-        private void buttonSend_Click(object sender, EventArgs e)
-        {
-            actSend();
+            retCode = pp.I2C_ResetBus(out s);
+            if (SUCCEEDED(retCode))
+                comment = "RESET device";
+            else
+                comment = "Can't reset device";
+            logSystem.AppendTextToLog(comment);
         }
 
-        //================ Event Handling ========================
-        #region Event Handling
-        private delegate void DelegateProgID(string progID);
-
-        private int StartCOMObject()
+        private void UpdateCaretPos()
         {
-            try
+            Int32 row, col;
+
+            Int32 index = richTextBoxInput.SelectionStart;
+
+            row = richTextBoxInput.GetLineFromCharIndex(index);
+            col = index - (Int32)Win32.SendMessage(richTextBoxInput.Handle, Win32.EM_LINEINDEX, -1, (IntPtr)0);
+
+            toolStripStatusLabelPos.Text = (row += 1) + " : " + (col += 1);
+        }
+
+        public string GetLastError()
+        {
+            return m_sLastError;
+        }
+
+        private enumVoltages ReadCurrentVoltageSource()
+        {
+            string curVoltage, arrVoltages;
+
+            int res = pp.GetPowerVoltage(out curVoltage, out arrVoltages);
+
+            switch (curVoltage)
             {
-                pp = new PSoCProgrammerCOM_ObjectClass();
+                case "5.0":
+                    return enumVoltages.V_5_0;
+
+                case "3.3":
+                    return enumVoltages.V_3_3;
+
+                case "2.5":
+                    return enumVoltages.V_2_5;
+
+                case "1.8":
+                    return enumVoltages.V_1_8;
             }
-            catch (Exception)
+
+            return enumVoltages.V_5_0;
+        }
+
+        private enumI2Cspeed ReadCurrentI2Cspeed()
+        {
+            string s;
+            enumI2Cspeed speed;
+
+            Int32 retCode = pp.I2C_GetSpeed(out speed, out s);
+            if (!SUCCEEDED(retCode))
+                speed = enumI2Cspeed.kHz_100;
+            return speed;
+        }
+
+        private void TurnOnTextChanged()
+        {
+            richTextBoxInput.TextChanged += new EventHandler(richTextBoxInput_TextChanged);
+
+        }
+
+        private void TurnOffTextChanged()
+        {
+            richTextBoxInput.TextChanged -= new EventHandler(richTextBoxInput_TextChanged);
+        }
+
+        private string GetPath(string path)
+        {
+            if (path == "")
+                return "";
+            else
             {
+                path = Path.GetDirectoryName(path);
+                return path;
+            }
+        }
+
+        private string GetFileName(string path)
+        {
+            if (path == "")
+                return "";
+            else
+            {
+                path = Path.GetFileName(path);
+                return path;
+            }
+        }
+
+        private void InitSeriesData()
+        {
+            theExportDialog.InitSeriesData();
+        }
+
+        private void InitFlagsIndexes()
+        {
+            int[] indexes = null;
+            Int32 i = 0;
+
+            g_VarStruct.GetIndexTable(ref indexes);
+
+            while (i != 32 && indexes[i] != -1)
+            {
+                g_VarStruct.VarSettings[indexes[i]].f_indexes.Clear();
+                for (int j = 0; j < g_VarStruct.FlagsSettings.Count; j++)
+                {
+                    if (g_VarStruct.VarSettings[indexes[i]].VariableName == g_VarStruct.FlagsSettings[j].VariableName && g_VarStruct.FlagsSettings[j].Active)
+                        g_VarStruct.VarSettings[indexes[i]].f_indexes.Add(g_VarStruct.FlagsSettings[j].Number - 1);
+                }
+                i++;
+            }
+
+            labelFlags.Text = "";
+
+            string spaces = "  ";
+
+            for (int k = 0; k < g_VarStruct.FlagsSettings.Count; k++)
+            {
+
+                g_VarStruct.SetFlagValue(k, false);
+
+                if (k == g_VarStruct.FlagsSettings.Count - 1) spaces = "";
+
+                string s = g_VarStruct.FlagsSettings[k].FlagName;
+
+                if (s.Length < 3) s = s.PadRight(3, ' ');
+                else s = s.Substring(0, 3);
+
+                labelFlags.Text += s + spaces;
+            }
+
+        }
+
+        private void AppendTextToLog(string message)
+        {
+            richTextBoxOutput.AppendText((message + "\r\n"));
+            logSystem.MoveCaret();
+        }
+
+        private Int32 OpenPort(string portName)
+        {
+            Int32 retCode;
+
+            retCode = pp.GetPorts(out object portsArray, out m_sLastError);
+            if (!SUCCEEDED(retCode)) return -1;
+
+            string[] device_list = portsArray as string[];
+            Boolean specifiedDeviceFound = false;
+            for (int index = device_list.GetLowerBound(0); index <= device_list.GetUpperBound(0); index++)
+            {
+                if (portName == device_list[index])
+                {
+                    specifiedDeviceFound = true;
+                    break;
+                }
+            }
+
+            if (!specifiedDeviceFound)
+            { //COM is wrong or absent 
+                pp.ClosePort(out m_sLastError);
+                logSystem.AppendTextToLog("Select Port in the PortList, then try to connect");
                 return -1;
             }
-            pp.Connected += OnProgrammerConnected;
-            pp.Disconnected += OnProgrammerDisconnected;
-            return 0;
-        }
 
-        private void OnProgrammerConnected(string progID)
-        {
-            if (this.InvokeRequired)
+            //COM opening
+            string portStatusStr = "";
+
+            logSystem.AppendTextToLog("Opening Port");
+
+            this.Cursor = Cursors.WaitCursor;
+            System.Windows.Forms.Application.DoEvents();
+
+            if (fConnected && portName == lastConnectedDevice)
             {
-                DelegateProgID del = new DelegateProgID(actAddDeviceToList);
-                Invoke(del, new object[] { progID });
+                Int32 isOpenPort;
+                pp.IsPortOpen(out isOpenPort, out m_sLastError);
+                if (isOpenPort == (Int32)enumBooleans._false)
+                    Thread.Sleep(2500);
+                fConnected = false;
+            }
+
+            retCode = pp.OpenPort(portName, out m_sLastError);
+
+            this.Cursor = Cursors.Arrow;
+
+            if (SUCCEEDED(retCode))
+            {
+                // Just to get port fw version. It is not mandatory.
+                retCode = pp.GetProgrammerVersion(out portStatusStr, out m_sLastError);
+                if (!SUCCEEDED(retCode)) portStatusStr = "Can not read programmer version";
+                logSystem.AppendTextToLog("Successfully Connected to " + portName + "\r\n" + portStatusStr);
+
             }
             else
-                actAddDeviceToList(progID);
-        }
-        private void OnProgrammerDisconnected(string progID)
-        {
-            if (this.InvokeRequired)
             {
-                DelegateProgID del = new DelegateProgID(actRemoveDeviceFromList);
-                Invoke(del, new object[] { progID });
-            }
-            else
-                actRemoveDeviceFromList(progID);
-        }
-        //----------------------------------------
-        #endregion
-        //----------------------------------------
-
-        private void buttonConnect_Click(object sender, EventArgs e)
-        {
-            if (guiStatusNow.Connection == Connection.NOT_CONNECTED)
-                actSetActivePort(cache.m_sPort);
-            else
-                actSetActivePort("");
-        }
-
-        private void toolStripButtonClearStatusWindow_Click(object sender, EventArgs e)
-        {
-            actClearMemo();
-        }
-
-        private void buttonReset_Click(object sender, EventArgs e)
-        {
-            actReset();
-        }
-
-        private void buttonToFile_Click(object sender, EventArgs e)
-        {
-            actToFile();
-        }
-
-        private void buttonList_Click(object sender, EventArgs e)
-        {
-            if(ShowWarningPrompt() == DialogResult.Yes)
-                actList();
-        }
-
-        private void richTextBoxInput_KeyUp(object sender, System.Windows.Forms.KeyEventArgs e)
-        {
-            UpdateCaretPos();
-
-            if (e.KeyData == Keys.Down ||  e.KeyData == Keys.Up ||
-                e.KeyData == Keys.Left || e.KeyData == Keys.Right)
-            {
-                ShowError();
-            }
-        }
-
-        private void richTextBoxInput_Click(object sender, EventArgs e)
-        {
-            UpdateCaretPos();
-        }
-
-        private void sendToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            actSend();
-        }
-
-        private void sendRepeatToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            actRepeat();
-        }
-
-        private void listToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            if(ShowWarningPrompt() == DialogResult.Yes)
-                actList();
-        }
-
-        private void stopToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            actStop();
-        }
-
-        private void resetToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            actReset();
-        }
-
-        private void commandLineToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            actClearMemo();
-        }
-
-        private void clearMemoToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            actClearMemo();
-        }
-        
-        private void insertCommandToolStripMenu_Click(object sender, EventArgs e)
-        {
-            actInsertCommand();
-        }
-
-        private void clearWindowToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            actClearMemo();
-        }
-
-        private void selectAllToolStripMenuItem2_Click(object sender, EventArgs e)
-        {
-            actSelectAll();
-        }
-
-        private void selectAllToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            actSelectAll();
-        }
-
-        private void selectAllToolStripMenuItem1_Click(object sender, EventArgs e)
-        {
-            actSelectAll();
-        }
-
-        private void cutToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            actCut();
-        }
-        
-        private void copyToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            actCopy();
-        }
-
-        private void pasteToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            actPaste();
-        }
-
-        private void toolStripButtonPaste_Click(object sender, EventArgs e)
-        {
-            actPaste();
-        }
-
-        private void toolStripButtonCopy_Click(object sender, EventArgs e)
-        {
-            actCopy();
-        }
-
-        private void toolStripButtonSelectAll_Click(object sender, EventArgs e)
-        {
-            actSelectAll();
-        }
-
-        private void radioButton5V_Click(object sender, EventArgs e)
-        {
-            actSetVoltageSource(enumVoltages.VOLTAGE_5V);
-        }
-
-        private void radioButton33V_Click(object sender, EventArgs e)
-        {
-            actSetVoltageSource(enumVoltages.VOLTAGE_3_3V);
-        }
-
-        private void radioButton25V_Click(object sender, EventArgs e)
-        {
-            actSetVoltageSource(enumVoltages.VOLTAGE_2_5V);
-        }
-
-        private void radioButton18V_Click(object sender, EventArgs e)
-        {
-            actSetVoltageSource(enumVoltages.VOLTAGE_1_8V);
-        }
-
-        private void IICSpeed400KToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            actSetI2CSpeed(enumI2Cspeed.I2C_speed_400K);
-        }
-
-        private void IICSpeed100KToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            actSetI2CSpeed(enumI2Cspeed.I2C_speed_100K);
-        }
-
-        private void IICSpeed50KToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            actSetI2CSpeed(enumI2Cspeed.I2C_speed_50K);
-        }
-
-        private void listBoxBridges_Click(object sender, EventArgs e)
-        {
-            string sSelectedPort;
-            int i = listBoxBridges.SelectedIndex;
-
-            if (i == -1) sSelectedPort = "";
-            else sSelectedPort = (string)listBoxBridges.Items[i];
-
-            actSetActivePort(sSelectedPort);
-        }
-
-        private void toolStripButtonOpen_Click(object sender, EventArgs e)
-        {
-            actOpenFile();
-        }
-
-        private void openFileToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            actOpenFile();
-        }
-
-        private void openI2CBLFileToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            actOpenBLfile();
-        }
-
-        private void saveSendDataAsToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            actSaveSendDataAs();
-        }
-
-        private void toolStripButtonSaveAs_Click(object sender, EventArgs e)
-        {
-            actSaveSendDataAs();
-        }
-
-        private void toolStripButtonSaveStatusWindow_Click(object sender, EventArgs e)
-        {
-            actSaveReceiveDataAs();
-        }
-
-        private void saveReceivedDataAsToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            actSaveReceiveDataAs();
-        }
-
-
-        private void exitToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            actExit();
-        }
-
-        private void richTextBoxInput_MouseDown(object sender, MouseEventArgs e)
-        {
-            switch (e.Button)
-            {
-                case MouseButtons.Right:
-                    richTextBoxInput.Focus();
-                    break;
-                case MouseButtons.Left:
-                    break;
-            }
-        }
-
-        private void richTextBoxOutput_MouseDown(object sender, MouseEventArgs e)
-        {
-            switch (e.Button)
-            {
-				case MouseButtons.Right:
-                    richTextBoxOutput.Focus();
-                    break;
-                case MouseButtons.Left:
-                    break;
-            }
-        }
-
-		private void rtbDataCollector_MouseDown(object sender, MouseEventArgs e)
-		{
-			switch (e.Button)
-			{
-				case MouseButtons.Right:
-					rtbDataCollector.Focus();
-					break;
-				case MouseButtons.Left:
-					break;
-			}
-		}
-
-        private void clearWaveformToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            actClearWaveForm();
-        }
-        
-        private void toolStripButtonClearCollectedData_Click(object sender, EventArgs e)
-        {
-            actClearWaveForm();
-        }
-
-        private void dgvCollector_SelectionChanged(object sender, EventArgs e)
-        {
-            dgvCollector.ClearSelection();
-        }
-
-		private void helpContentsToolStripMenuItem_Click(object sender, EventArgs e)
-		{
-			actHelp();
-		}
-
-        private void buttonFName_Click(object sender, EventArgs e)
-        {
-            actFileName();
-        }
-
-        private void copyWaveformToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            actCopyWaveForm();
-        }
-
-        private void saveWaveformToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            int width;
-            int height;
-            Bitmap ChartBM = null;
-
-            saveWaveDialog.FileName = "";
-            if (saveWaveDialog.ShowDialog() == DialogResult.OK)
-            {
-                GetChartSize(out width, out height);
-                string fileName = saveWaveDialog.FileName;
-                string ext = Path.GetExtension(fileName).ToUpper();
-                switch (ext)
+                portStatusStr = GetLastError();
+                retCode = pp.IsPortOpen(out Int32 isOpenPort, out m_sLastError);
+                if (isOpenPort != (Int32)enumBooleans._false)
                 {
-                    case ".BMP":
-                        chart.DrawToBitmap(width, height, ref ChartBM);
-                        ChartBM.Save(fileName, ImageFormat.Bmp);
-                        ChartBM.Dispose();
-                        break;
-                    case ".EMF":
-                        if (saveWaveDialog.FilterIndex == 2)
-                            theExportDialog.SaveEmfToFile(fileName, EmfType.EmfOnly, width, height);
-                        else if (saveWaveDialog.FilterIndex == 3)
-                            theExportDialog.SaveEmfToFile(fileName, EmfType.EmfPlusDual, width, height);
-                        break;
-                }
-            }
-        }
-
-        private void i2CBootLoaderToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            actBootloader();
-        }
-        #region Command editor
-        private void richTextBoxInput_KeyDown(object sender, KeyEventArgs e)
-        {
-            Check_DEL_BACKSPACE = false;
-            if (e.KeyData == (Keys.Control | Keys.V) || e.KeyData == (Keys.Shift | Keys.Insert))  //Ctrl+V, Shift+Ins
-            {
-                if (!Clipboard.ContainsText()) Clipboard.Clear();
-                string str = Clipboard.GetText();
-                if (str != "") Clipboard.SetText(str); 
-                Check_DEL_BACKSPACE = false;
-                EmptyRTB = true;
-            }
-            if (e.KeyData == Keys.Delete || e.KeyData == Keys.Back || e.KeyData == (Keys.Shift | Keys.Delete))  //Shift+Del
-                Check_DEL_BACKSPACE = true;
-
-            if (e.KeyData == (Keys.Control | Keys.Enter))
-            {
-                Check_CTRL_ENTER = true;
-                richTextBoxInput.SelectionColor = Color.Black;
-                richTextBoxInput.SelectionFont = boldFont;
-            }
-            else if (e.KeyCode == Keys.Return)
-            {
-                string ProgId = "";
-                int is_connected = 0;
-
-                pp.IsPortOpen(out is_connected, out ProgId);
-                if (is_connected != 0)
-                {
-                    logSystem.UpdateStatusStripInfo("wait...");
-                    actSend();
-                    logSystem.UpdateStatusStripInfo("ok");
-                }
-                e.Handled = true;
-            }
-        }
-
-        private void rbHight_CheckedChanged(object sender, EventArgs e)
-        {
-            actHightQuality();
-        }
-
-        private void rbNormal_CheckedChanged(object sender, EventArgs e)
-        {
-            actNormalQuality();
-        }
-
-        private void ScriptEngine_ExecutedLine(int totalCount, int lineNumber, bool fCancel)
-        {
-            if (lineNumber == 0) BuildRunningShow(true);
-            tsBuildPrBar.Minimum = 0;
-            tsBuildPrBar.Maximum = totalCount;
-            tsBuildPrBar.Value = lineNumber;
-            Application.DoEvents();
-
-            if (tsBuildPrBar.Value == totalCount || tsBuildPrBar.Maximum == 0) BuildRunningShow(false);
-        }
-
-        private void richTextBoxInput_MouseClick(object sender, MouseEventArgs e)
-        {
-            ShowError();
-        }
-
-        //*****************
-
-        private unsafe Win32.POINT GetScrollPos()
-        {
-            Win32.POINT p = new Win32.POINT();
-            IntPtr ptrPoint = new IntPtr(&p);
-            Win32.SendMessage(richTextBoxInput.Handle, Win32.EM_GETSCROLLPOS, 0, ptrPoint);
-            return p;
-        }
-
-        private unsafe void SetScrollPos(Win32.POINT point)
-        {
-            IntPtr ptrPoint = new IntPtr(&point);
-            Win32.SendMessage(richTextBoxInput.Handle, Win32.EM_SETSCROLLPOS, 0, ptrPoint);
-        }
-
-        private void StoreCurrent(ref int CurrentSelectionStart, ref int CurrentSelectionLength)
-        {
-            CurrentSelectionStart = richTextBoxInput.SelectionStart;
-            CurrentSelectionLength = richTextBoxInput.SelectionLength;
-        }
-
-        private void RestoreCurrent(int CurrentSelectionStart, int CurrentSelectionLength)
-        {
-            if (CurrentSelectionStart >= 0)
-                richTextBoxInput.Select(CurrentSelectionStart, CurrentSelectionLength);
-        }
-
-        private void RedrawCommand()
-        {
-            int StartIndLine = 0;
-            int EndIndLine = 0;
-            if (!CLexemT.GetCurrentLinePos(ref StartIndLine, ref EndIndLine)) return;
-            int FirstChIndex = 0;
-            int indx = 0;
-            int end_index = 0;
-            for (int i = StartIndLine; i <= EndIndLine; i++)
-            {
-                FirstChIndex = richTextBoxInput.GetFirstCharIndexFromLine(i);
-
-                richTextBoxInput.Select(FirstChIndex, 0);
-                end_index = richTextBoxInput.GetFirstCharIndexFromLine(EndIndLine) + linesRtb[EndIndLine].Length - richTextBoxInput.GetFirstCharIndexFromLine(StartIndLine);
-                int cu_start = richTextBoxInput.GetFirstCharIndexFromLine(StartIndLine);
-                while (indx != CLexemT.LexemTable.Count && i == CLexemT.LexemTable[indx].LNumber)
-                {
-                    string name = CLexemT.LexemTable[indx].LexName;
-                    LexemType lt = CLexemT.LexemTable[indx].LexType;
-                    int st = CLexemT.LexemTable[indx].St_Pos;
-                    int end = CLexemT.LexemTable[indx].End_Pos;
-                    int lNumber = CLexemT.LexemTable[indx].LNumber;
-                    LexemType lSyntax = CLexemT.LexemTable[indx].Syntax_Status;
-
-                    richTextBoxInput.Select(FirstChIndex + st, name.Length);
-
-                    if (richTextBoxInput.SelectionColor != Color.Black)
-                        richTextBoxInput.SelectionColor = Color.Black;
-
-                    if (lt == LexemType.SCRIPT_KEY_WORD)//  Blue
-                    {
-                        richTextBoxInput.SelectionFont = boldFont;
-                        richTextBoxInput.SelectionColor = Color.Blue;
-                    }
-                    else
-                    {
-                        if (lt == LexemType.SCRIPT_COMMENT && lSyntax != LexemType.SCRIPT_KEY_WORD)
-                        {
-                            richTextBoxInput.SelectionColor = Color.Green;
-                            richTextBoxInput.SelectionFont = italicFont;
-                        }
-                        else if (lSyntax == LexemType.SCRIPT_KEY_WORD)
-                        {
-                            richTextBoxInput.SelectionLength = end_index - (richTextBoxInput.SelectionStart - cu_start);
-                            richTextBoxInput.SelectionFont = boldFont;
-                            richTextBoxInput.SelectionColor = Color.Red;
-                            return;
-                        }
-                    }
-                    indx++;
-                }
-            }
-        }
-        
-        public void ProcessAllCommands()
-        {
-            System.Windows.Forms.Application.UseWaitCursor = true;
-            Application.DoEvents();
-
-            int FirstIndex = 0; 
-            int NumOfLines = richTextBoxInput.Lines.Length;
-            int flushIndex = 0;
-            bool fOneMoreLine = false;
-
-			linesRtb = richTextBoxInput.Lines;
-						
-            CLexemT.Clear();            
-
-            int StartIndex = 0;
-            
-            for (int i = StartIndex; i < NumOfLines; i++)
-            {
-                CLexemA.SetCommandLine(linesRtb[i], i);
-                CLexemA.StripCommand(g_VarStruct);
-                if (flushIndex == CLexemT.LexemTable.Count)
-                {
-                    if (CLexemT.LexemTable.Count == 0) 
-                        continue;
-                    if (flushIndex == 0) 
-                        FirstIndex = richTextBoxInput.GetFirstCharIndexFromLine(i);
-                    CSyntaxA.AnalizeCommand();
-                    RedrawCommand();
-                    flushIndex = CLexemT.LexemTable.Count;
-                    CLexemT.Clear();
-                    continue;
+                    logSystem.AppendTextToLog("Port Opened with Warnings! " + portStatusStr);
                 }
                 else
                 {
-                    if (flushIndex == 0) 
-                        FirstIndex = richTextBoxInput.GetFirstCharIndexFromLine(i);
-                    flushIndex = CLexemT.LexemTable.Count;
-                    if (CLexemT.LexemTable.Count == 1)
-                    {
-                        if (CLexemT.LexemTable[CLexemT.LexemTable.Count - 1].LexType == LexemType.SCRIPT_MSG)
-                        {
-                            if (i == NumOfLines - 1) fOneMoreLine = true;
-                            continue;
-                        }
-                    }
-                    if (CLexemT.LexemTable.Count >= 2)
-                    {
-                        if (CLexemT.LexemTable.Count == 1 && CLexemT.LexemTable[CLexemT.LexemTable.Count - 1].LexType == LexemType.SCRIPT_MSG)
-                            continue;
-						if (CLexemT.LexemTable[CLexemT.LexemTable.Count - 1].LexType == LexemType.SCRIPT_MSG
-							||
-							(CLexemT.LexemTable[CLexemT.LexemTable.Count - 1].LexType == LexemType.SCRIPT_COMMENT &&
-							CLexemT.LexemTable[CLexemT.LexemTable.Count - 2].LexType == LexemType.SCRIPT_MSG &&
-							CLexemT.LexemTable[CLexemT.LexemTable.Count - 1].LNumber==CLexemT.LexemTable[CLexemT.LexemTable.Count - 2].LNumber))
-                        {
-                            if (i == NumOfLines - 1) fOneMoreLine = true;
-                            continue;
-                        }
-                        if (CLexemT.LexemTable[CLexemT.LexemTable.Count - 1].LexType == LexemType.SCRIPT_COMMENT
-							&& CLexemT.LexemTable[CLexemT.LexemTable.Count - 1].LNumber
-								!= CLexemT.LexemTable[CLexemT.LexemTable.Count - 2].LNumber)
-                        {
-                            CLexemT.RemoveAt(CLexemT.LexemTable.Count - 1);
-                            i--;
-                        }
-                    }
-                    CSyntaxA.AnalizeCommand();
-                    RedrawCommand();
-                    CLexemT.Clear();
-                    flushIndex = CLexemT.LexemTable.Count;
+                    logSystem.AppendTextToLog("Failed Connect to " + portName + " " + portStatusStr);
+                    pp.ClosePort(out m_sLastError);
+                    actSetActivePort("");
                 }
             }
-            if (fOneMoreLine == true)
+
+            pp.IsPortOpen(out Int32 isPortOpened, out m_sLastError);
+            if (isPortOpened != (Int32)enumBooleans._false)
             {
-                CSyntaxA.AnalizeCommand();
-                RedrawCommand();
-                CLexemT.Clear();
-                flushIndex = CLexemT.LexemTable.Count;
-            }
-            LinesSize = richTextBoxInput.Lines.Length;
-            System.Windows.Forms.Application.UseWaitCursor = false;
-        }
-        
-        public void ProcessCurrentCommand()
-        {
-            int CurrentLineNumber = richTextBoxInput.GetLineFromCharIndex(richTextBoxInput.SelectionStart);
-            int CurrentSelectionStart=0, CurrentSelectionLength=0;
-
-            StoreCurrent(ref CurrentSelectionStart, ref CurrentSelectionLength);    // Store the Current Selection
-
-            ProcessCommand(CurrentLineNumber);                                      // Process command
-
-            RestoreCurrent(CurrentSelectionStart, CurrentSelectionLength);          // Restore the Current Selection
-        }
-
-        private void ProcessCommand(int CurrentLineNumber)
-        {
-            GetCommand(CurrentLineNumber);
-            UpdateTable();
-            DrawCommand(CurrentLineNumber);
-        }
-        
-        private void DrawSeparators(int LineNumber)
-        {
-            int FirstCharIndex = richTextBoxInput.GetFirstCharIndexFromLine(LineNumber);
-            int curLineNumber = 0;
-            int index = FirstCharIndex;
-            int commaIndex = 0;
-            for (int i = index; i < richTextBoxInput.Lines[LineNumber].Length + index; i = commaIndex + 1)
-            {
-                commaIndex = richTextBoxInput.Find(",", i, RichTextBoxFinds.NoHighlight);
-                curLineNumber = richTextBoxInput.GetLineFromCharIndex(commaIndex);
-
-                if (commaIndex >= 0 && curLineNumber == LineNumber)
+                retCode = pp.GetProgrammerCapabilities(out object capsArray, out m_sLastError);
+                if (SUCCEEDED(retCode))
                 {
-                    richTextBoxInput.SelectionStart = commaIndex;
-                    richTextBoxInput.SelectionLength = 1;
-                    richTextBoxInput.SelectionColor = Color.Black;
-                    richTextBoxInput.SelectionFont = boldFont;
+                    programmerCaps = capsArray as byte[];
+                    guiStatusNow.programmerCaps = programmerCaps;
                 }
-                else return;
+
+                return 0; //else return code of COM (= -1)
             }
+            else return -1;
         }
 
-        private void Process()
+        private void UpdateBuildingStatusStrip(string text)
         {
-            if (EmptyRTB || Check_CTRL_ENTER || LinesSize != richTextBoxInput.Lines.Length)
+            tsStatusLable.Text = text;
+            statusStrip.Refresh();
+        }
+
+        private void InitChart()
+        {
+            ColorConverter converter = new ColorConverter();
+
+            int[] indexes = null;
+            Int32 i = 0;
+
+            g_VarStruct.GetIndexTable(ref indexes);
+
+            chart.RemoveAllSeries();
+            int ActiveVarsCount = g_VarStruct.GetActiveVarsCount();
+            CSeries[] ListSeries = new CSeries[ActiveVarsCount];
+
+            while (i != 32 && indexes[i] != -1)
             {
-                EmptyRTB = false;
-                Check_CTRL_ENTER = false;
-                Process("all");
+                string vname = g_VarStruct.VarSettings[indexes[i]].VariableName;
+                Color vcolor = (Color)converter.ConvertFromString(g_VarStruct.VarSettings[indexes[i]].Color);
+                ListSeries[i] = new CSeries();
+
+                ListSeries[i].Name = vname;
+                ListSeries[i].cl = vcolor;
+
+                i++;
+            }
+            if (ListSeries.Length != 0)
+                chart.CreateSeries(ListSeries);
+
+            if (g_VarStruct.ChartSettingsStruct.AxisX_Type == enumAxisXUnits.Counts)
+                chart.AxisXUnits = "cnts";
+            else chart.AxisXUnits = "ms";
+            chart.AxisYAutoRange = g_VarStruct.ChartSettingsStruct.AutoRangeAxisY;
+            chart.Min = g_VarStruct.ChartSettingsStruct.AxisYMin;
+            chart.Max = g_VarStruct.ChartSettingsStruct.AxisYMax;
+        }
+
+        private void GetChartSize(out int w, out int h)
+        {
+            w = tabControl.SelectedTab.Width - tabPageChart.Padding.Left - tabPageChart.Padding.Right;
+            h = tabControl.SelectedTab.Height - tabPageChart.Padding.Top - tabPageChart.Padding.Bottom - panelCSet.Height;
+        }
+
+        private void SetTextBoxStyle()
+        {
+            richTextBoxInput.Font = new Font("Courier New", 12, System.Drawing.FontStyle.Bold);
+            richTextBoxInput.ForeColor = System.Drawing.Color.Black;
+
+            richTextBoxOutput.Font = new Font("Courier New", 12, System.Drawing.FontStyle.Bold);
+            richTextBoxOutput.ForeColor = System.Drawing.Color.Black;
+        }
+
+        public bool PreFilterMessage(ref Message m)
+        {
+            if (m.Msg >= 0x200 && m.Msg <= 0x20D)
+            {
+                return true;
+            }
+            else if (m.Msg >= 0x100 && m.Msg <= 0x108)
+            {
+                return true;
+            }
+            return false;
+        }
+
+        private void BuildRunningShow(Boolean state)
+        {
+            if (state)
+            {
+                this.Cursor = System.Windows.Forms.Cursors.WaitCursor;
+                System.Windows.Forms.Application.DoEvents();
+                System.Windows.Forms.Application.AddMessageFilter(this);
+                tsBuildPrBar.Visible = true;
+                UpdateBuildingStatusStrip("Building...");
             }
             else
-                ProcessCurrentCommand();
-        }
-
-        private void Process(string range)
-        {
-            int CurrentSelectionStart = 0, CurrentSelectionLength = 0;
-            Win32.POINT scroll = GetScrollPos();
-            StoreCurrent(ref CurrentSelectionStart, ref CurrentSelectionLength);
-
-            richTextBoxInput.SelectAll();
-            richTextBoxInput.SelectionColor = Color.Black;
-            richTextBoxInput.SelectionFont = boldFont;
-            ProcessAllCommands();
-
-            RestoreCurrent(CurrentSelectionStart, CurrentSelectionLength);
-            SetScrollPos(scroll);
-        }
-
-        /// <summary>
-        /// True when the command on this line runs on to the next line (its last lexem is a message)
-        /// </summary>
-        private bool IsCommandContinued(int LineNumber)
-        {
-            CLexemIT.Clear();
-            CLexemAnalizer lineAnalizer = new CLexemAnalizer(CLexemIT);
-            lineAnalizer.SetCommandLine(linesRtb[LineNumber], LineNumber);
-            lineAnalizer.StripCommand(g_VarStruct);
-            return CLexemIT.RunsOn();
-        }
-
-        /// <summary>
-        /// Fills the lexem table with the command that the line belongs to
-        /// </summary>
-        private void GetCommand(int LineNumber)
-        {
-            linesRtb = richTextBoxInput.Lines;
-            CLexemT.Clear();
-            if (LineNumber >= linesRtb.Length) return;
-
-            int first = LineNumber;
-            while (first > 0 && IsCommandContinued(first - 1)) first--;
-
-            for (int i = first; i < linesRtb.Length; i++)
             {
-                CLexemA.SetCommandLine(linesRtb[i], i);
-                CLexemA.StripCommand(g_VarStruct);
-                if (i >= LineNumber && !IsCommandContinued(i)) break;
+                this.Cursor = System.Windows.Forms.Cursors.Arrow;
+                System.Windows.Forms.Application.RemoveMessageFilter(this);
+                tsBuildPrBar.Visible = false;
+                UpdateBuildingStatusStrip("");
             }
         }
 
-        /// <summary>
-        /// Drops a comment that stands on a line of its own after the command
-        /// </summary>
-        private void UpdateTable()
+        private void BuildProgressShow(Boolean state)
         {
-            int n = CLexemT.LexemTable.Count;
-            if (n >= 2 && CLexemT.LexemTable[n - 1].LexType == LexemType.SCRIPT_COMMENT
-                && CLexemT.LexemTable[n - 1].LNumber != CLexemT.LexemTable[n - 2].LNumber)
-                CLexemT.RemoveAt(n - 1);
-        }
+            if (eventLineCompiled == null)
+                eventLineCompiled = ScriptEngine_ExecutedLine;
 
-        private void DrawCommand(int LineNumber)
-        {
-            int StartLine = LineNumber, EndLine = LineNumber;
-            CSyntaxA.AnalizeCommand();
-            CLexemT.GetCurrentLinePos(ref StartLine, ref EndLine);
-            if (EndLine >= linesRtb.Length) return;
-
-            int start = richTextBoxInput.GetFirstCharIndexFromLine(StartLine);
-            richTextBoxInput.Select(start, richTextBoxInput.GetFirstCharIndexFromLine(EndLine) + linesRtb[EndLine].Length - start);
-            richTextBoxInput.SelectionColor = Color.Black;
-            richTextBoxInput.SelectionFont = boldFont;
-            RedrawCommand();
-        }
-
-        /// <summary>
-        /// Finds the first lexem in error: its line and position, from 1
-        /// </summary>
-        private bool VerifyCommand(out int LineIndex, out int PosIndex)
-        {
-            foreach (Lexem lexem in CLexemT.LexemTable)
+            if (state)
             {
-                if (lexem.Syntax_Status == LexemType.SCRIPT_KEY_WORD)
+                ScriptEngine.OnLineCompiled -= eventLineCompiled;
+                ScriptEngine.OnLineCompiled += eventLineCompiled;
+            }
+            else
+                ScriptEngine.OnLineCompiled -= eventLineCompiled;
+        }
+
+        private void MainForm_Load(object sender, EventArgs e)
+        {
+            this.SetStyle(
+               ControlStyles.UserPaint |
+               ControlStyles.AllPaintingInWmPaint |
+               ControlStyles.DoubleBuffer, true);
+
+            actLoadMainForm();
+        }
+
+        private void MainForm_FormClosed(object sender, FormClosedEventArgs e)
+        {
+            actCloseMainform();
+        }
+
+        private void LoadLastScript()
+        {
+            string cacheFileName = "usb2iic.cmd";
+            string cacheFullPath = PersistantData.GetCurrentUserPath() + cacheFileName;
+
+            if (File.Exists(cacheFullPath))
+            {
+                richTextBoxInput.LoadFile(cacheFullPath, RichTextBoxStreamType.PlainText);
+            }
+        }
+
+        private void SaveLastScript()
+        {
+            string cacheFileName = "usb2iic.cmd";
+            string cachePath = PersistantData.GetCurrentUserPath();
+            string cacheFullPath = cachePath + cacheFileName;
+
+            // Check to see if the root directory of our application exists yet.
+            // If not, create it.
+            if (!Directory.Exists(cacheFullPath))
+                Directory.CreateDirectory(cachePath);
+
+            richTextBoxInput.SaveFile(cacheFullPath, RichTextBoxStreamType.PlainText);
+        }
+
+        private void LoadWindowPlacement()
+        {
+            Win32.WINDOWPLACEMENT wp;
+            // Bring the form off the bleeding edge.
+            wp = new Win32.WINDOWPLACEMENT();
+            wp.length = Marshal.SizeOf(wp);
+            // Fetch its current placement.
+            Win32.GetWindowPlacement(Handle, ref wp);
+            // bail if we don't get at least one size.
+            bool GotZeroSize = PersistantData.GetTop(out wp.normalPosition.Top);
+
+            if (!GotZeroSize)
+                return;
+
+            // okay, we got something. grab the rest.  The last one to grab is the
+            // maximized state, because when we start setting the form sizes, it
+            // will resize itself in the maximized environment.
+            GotZeroSize = PersistantData.GetLeft(out wp.normalPosition.Left);
+
+            if (!GotZeroSize)
+                return;
+
+            GotZeroSize = PersistantData.GetBottom(out wp.normalPosition.Bottom);
+
+            if (!GotZeroSize)
+                return;
+
+            GotZeroSize = PersistantData.GetRight(out wp.normalPosition.Right);
+
+            if (!GotZeroSize)
+                return;
+
+            GotZeroSize = PersistantData.GetMaximized(out wp.showCmd);
+
+            if (!GotZeroSize)
+                return;
+
+            wp.length = Marshal.SizeOf(typeof(Win32.WINDOWPLACEMENT));
+            Win32.SetWindowPlacement(Handle, ref wp);
+
+        }
+
+        private void SaveWindowPlacement()
+        {
+            Win32.WINDOWPLACEMENT wp;
+
+            // Bring the form off the bleeding edge.
+            wp = new Win32.WINDOWPLACEMENT();
+            wp.length = Marshal.SizeOf(wp);
+
+            // Fetch its current placement.
+            Win32.GetWindowPlacement(Handle, ref wp);
+
+            PersistantData.SetTop(wp.normalPosition.Top);
+            PersistantData.SetLeft(wp.normalPosition.Left);
+            PersistantData.SetBottom(wp.normalPosition.Bottom);
+            PersistantData.SetRight(wp.normalPosition.Right);
+
+            if (wp.showCmd == 3 || (wp.flags & Win32.WPF_RESTORETOMAXIMIZED) != 0)
+                PersistantData.SetMaximized(3);
+            else
+                PersistantData.SetMaximized(1);
+        }
+
+        private void Load_UI_Settings()
+        {
+            string s = "";
+            PersistantData.GetPort(out s);
+            CachePortName(s);
+            actSetActivePort(s);
+
+            VariablesPersistantData.LoadFileToStruct(ref g_VarStruct, VariablesPersistantData.GetVarsIniFileName());
+            g_VarStruct.CreateIndexTable();
+
+            actLoadVars();
+            s = "";
+            PersistantData.GetChartQuality(out s);
+            if (s == "true")
+            {
+                actHightQuality();
+                rbHight.Checked = true;
+            }
+            else
+            {
+                actNormalQuality();
+                rbNormal.Checked = true;
+            }
+
+            LoadWindowPlacement();
+
+            int ivalue = 0;
+            PersistantData.GetSplitterDistance(out ivalue);
+            if (ivalue != 0)
+                splitContainer.SplitterDistance = ivalue;
+
+            string spath = openScriptFileDialog.FileName;
+            PersistantData.GetOpenScriptFilePath(out spath);
+            CacheOpenScriptFilePath(spath);
+
+            spath = openBLfileDialog.FileName;
+            PersistantData.GetOpenBLScriptFilePath(out spath);
+            CacheOpenBLScriptFilePath(spath);
+
+            spath = saveInputScriptFileDialog.FileName;
+            PersistantData.GetSaveScriptFileAsPath(out spath);
+            CacheSaveScriptFileAsPath(spath);
+
+            spath = saveOutputScriptFileDialog.FileName;
+            PersistantData.GetSaveReceiveScriptFileAsPath(out spath);
+            CacheSaveReceiveScriptFileAsPath(spath);
+
+            spath = "";
+            PersistantData.GetOpenVarSettingsPath(out spath);
+            CacheOpenVarSettingsPath(spath);
+
+            spath = "";
+            PersistantData.GetSaveVarSettingsPath(out spath);
+            CacheSaveVarSettingsPath(spath);
+
+            spath = "";
+            PersistantData.GetSaveBustFileNamePath(out spath);
+            CacheSaveBustFileNamePath(spath);
+
+            actSetBustFileName();
+        }
+        
+        private void Save_UI_Settings()
+        {
+            PersistantData.SetPort(GetPortName());
+            SaveWindowPlacement();
+
+            PersistantData.SetSplitterDistance(splitContainer.SplitterDistance);
+
+            PersistantData.SetOpenScriptFilePath(GetOpenScriptFilePath());
+            PersistantData.SetOpenBLScriptFilePath(GetOpenBLScriptFilePath());
+            PersistantData.SetSaveScriptFileAsPath(GetSaveScriptFileAsPath());
+            PersistantData.SetSaveReceiveScriptFileAsPath(GetSaveReceiveScriptFileAsPath());
+            PersistantData.SetOpenVarSettingsPath(GetOpenVarSettingsPath());
+            PersistantData.SetSaveVarSettingsPath(GetSaveVarSettingsPath());
+            PersistantData.SetSaveBustFileNamePath(GetSaveBustFileNamePath());
+
+            VariablesPersistantData.SaveStructToFile(g_VarStruct, VariablesPersistantData.GetVarsIniFileName());
+
+            string chartSet = "";
+            if (rbHight.Checked) chartSet = "true";
+            else chartSet = "false";
+            PersistantData.SetChartQuality(chartSet);
+        }
+
+        private void ShowError()
+        {
+            Int32 CurLine = richTextBoxInput.GetLineFromCharIndex(richTextBoxInput.SelectionStart);
+
+            GetCommand(CurLine);
+            UpdateTable();
+            CSyntaxA.AnalizeCommand();
+
+            CheckAndShow();
+        }
+
+        private void CheckAndShow()
+        {
+            Int32 lindex = 0, sindex = 0;
+            if (!VerifyCommand(out lindex, out sindex))
+            {
+                if (lindex != -1 && sindex != -1)
+                    toolStripStatusLabelSyntax.Text = "  Syntax : ERROR [ " + lindex.ToString() + " : " + sindex.ToString() + " ]";
+                else toolStripStatusLabelSyntax.Text = "  Syntax : OK";
+            }
+            else toolStripStatusLabelSyntax.Text = "  Syntax : OK";
+        }
+
+        private void TimerUpdateStatus(object sender, EventArgs e)
+        {
+            TextEdit textEditStatus = TextEdit.NONE;
+            if (richTextBoxInput.Focused & richTextBoxInput.SelectionLength > 0 ||
+                richTextBoxOutput.Focused & richTextBoxOutput.SelectionLength > 0 ||
+                rtbDataCollector.Focused & rtbDataCollector.SelectionLength > 0)
+                textEditStatus |= TextEdit.SELECTED;
+            if (richTextBoxInput.Focused) textEditStatus |= TextEdit.TEXT_EDITABLE;
+            if (richTextBoxInput.Focused & richTextBoxInput.Text.Length > 0 ||
+                richTextBoxOutput.Focused & richTextBoxOutput.Text.Length > 0 ||
+                rtbDataCollector.Focused & rtbDataCollector.Text.Length > 0)
+                textEditStatus |= TextEdit.TEXT_NOT_EMPTY;
+            if (Clipboard.ContainsText()) textEditStatus |= TextEdit.BUFFER_NOT_EMPTY;
+            UpdateStatus(textEditStatus);
+
+            if (ScriptEngine.IsBusy())
+                UpdateStatus(Busy.BUSY);
+            else
+            {
+                UpdateStatus(Busy.IDLE);
+                if (IsPortOpened())
                 {
-                    LineIndex = lexem.LNumber + 1;
-                    PosIndex = lexem.St_Pos + 1;
-                    return false;
+                    UpdateStatus(Connection.CONNECTED);
+                    if (IsPowered())
+                        UpdateStatus(Power.POWERED);
+                    else
+                        UpdateStatus(Power.NOT_POWERED);
+                }
+                else
+                {
+                    UpdateStatus(Connection.NOT_CONNECTED);
+                    UpdateStatus(Power.DISABLE);
                 }
             }
-            LineIndex = -1;
-            PosIndex = -1;
-            return true;
+            UpdateControls();
         }
 
-        /// <summary>
-        /// The first and last line of the command under the caret
-        /// </summary>
-        private void GetCurrentCmdRange(ref int StartLine, ref int EndLine)
+        private void UpdateStatus(Busy State)
         {
-            int CurrentLine = richTextBoxInput.GetLineFromCharIndex(richTextBoxInput.SelectionStart);
-            GetCommand(CurrentLine);
-            UpdateTable();
-            if (!CLexemT.GetCurrentLinePos(ref StartLine, ref EndLine))
-                StartLine = EndLine = CurrentLine;
+            guiStatusNow.Busy = State;
+            guiStatusNow.Connection = Connection.CONNECTED;
+            guiStatusNow.Power = Power.POWERED;
         }
-
-        private void SetInsertCmdLine(bool state)
+        private void UpdateStatus(Connection State)
         {
-            InsertCmdLine = state;
+            guiStatusNow.Connection = State;
         }
-        #endregion
+        private void UpdateStatus(Power State)
+        {
+            guiStatusNow.Power = State;
+        }
+        private void UpdateStatus(TextEdit State)
+        {
+            guiStatusNow.TextEdit = State;
+        }
+        private void UpdateStatus(string PortName, byte[] programmerCaps)
+        {
+            guiStatusNow.PortName = PortName;
+            for (int i = 0; i < this.programmerCaps.Length; i++)
+                guiStatusNow.programmerCaps[i] = programmerCaps[i];
+        }
+        Boolean IsGuiStatusChanged()
+        {
+            if (guiStatusNow.Busy != guiStatusPrev.Busy ||
+                guiStatusNow.Connection != guiStatusPrev.Connection ||
+                guiStatusNow.Power != guiStatusPrev.Power ||
+                guiStatusNow.TextEdit != guiStatusPrev.TextEdit)
+                return true;
+            else
+            {
+                if (guiStatusNow.programmerCaps == null) return false;
+                for (int i = 0; i < guiStatusNow.programmerCaps.Length; i++)
+                    if (guiStatusNow.programmerCaps[i] != guiStatusPrev.programmerCaps[i]) return true;
+            }
+            return false;
+        }
     }
 }
