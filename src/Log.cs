@@ -601,19 +601,19 @@ namespace USBtoI2C
             {
                 case enumVcc.VCC_5_0:
                     strResult = "[VCC=5.0V]";
-                    actions.actSetVoltageSource(enumVoltages.VOLTAGE_5_0);
+                    actions.actSetVoltageSource(enumVoltages.V5_0);
                     break;
                 case enumVcc.VCC_3_3:
                     strResult = "[VCC=3.3V]";
-                    actions.actSetVoltageSource(enumVoltages.VOLTAGE_3_3);
+                    actions.actSetVoltageSource(enumVoltages.V3_3);
                     break;
                 case enumVcc.VCC_2_5:
                     strResult = "[VCC=2.5V]";
-                    actions.actSetVoltageSource(enumVoltages.VOLTAGE_2_5);
+                    actions.actSetVoltageSource(enumVoltages.V2_5);
                     break;
                 case enumVcc.VCC_1_8:
                     strResult = "[VCC=1.8V]";
-                    actions.actSetVoltageSource(enumVoltages.VOLTAGE_1_8);
+                    actions.actSetVoltageSource(enumVoltages.V1_8);
                     break;
                 case enumVcc.VCC_0_0:
                     strResult = "[VCC=0.0V]";
@@ -632,15 +632,15 @@ namespace USBtoI2C
             {
                 case enumSpeed.SPEED_100K:
                     strResult = "[SPEED=100K]";
-                    actions.actSetI2CSpeed(enumI2Cspeed.I2C_SPEED_100);
+                    actions.actSetI2CSpeed(enumI2Cspeed.I2C_100K);
                     break;
                 case enumSpeed.SPEED_400K:
                     strResult = "[SPEED=400K]";
-                    actions.actSetI2CSpeed(enumI2Cspeed.I2C_SPEED_400);
+                    actions.actSetI2CSpeed(enumI2Cspeed.I2C_400K);
                     break;
                 case enumSpeed.SPEED_50K:
                     strResult = "[SPEED=50K]";
-                    actions.actSetI2CSpeed(enumI2Cspeed.I2C_SPEED_50);
+                    actions.actSetI2CSpeed(enumI2Cspeed.I2C_50K);
                     break;
                 default:
                     strResult = "Unknown Speed Source";

@@ -425,7 +425,7 @@ namespace USBtoI2C
 			CmdInfo CIi = null;
 			for (int Ii = 0; Ii < LeL.Count; Ii++)
 			{
-                if (LeL[Ii].GetCmdType() == enumCmdType.I2C && CheckReadByte(((CommandInfoI2C)LeL[Ii]).dataIn[0].mode))
+                if (LeL[Ii].GetCmdType() == enumCmdType.CMD_I2C && CheckReadByte(((CommandInfoI2C)LeL[Ii]).dataIn[0].mode))
 				{
 					CIi = LeL[Ii];
 					break;

@@ -82,10 +82,10 @@ namespace USBtoI2C
 
             //----- Power -----
 			groupBoxPower.Enabled = (guiStatusNow.Connection == 0) && (guiStatusNow.Busy == Busy.IDLE);
-			radioButton5V.Enabled = ((programmerCaps[5] & (int)enumVoltages.VOLTAGE_5V) != 0);
-			radioButton33V.Enabled = ((programmerCaps[5] & (int)enumVoltages.VOLTAGE_3_3V) != 0);
-			radioButton25V.Enabled = ((programmerCaps[5] & (int)enumVoltages.VOLTAGE_2_5V) != 0);
-			radioButton18V.Enabled = ((programmerCaps[5] & (int)enumVoltages.VOLTAGE_1_8V) != 0);
+			radioButton5V.Enabled = ((programmerCaps[5] & (int)enumVoltages.V5_0) != 0);
+			radioButton33V.Enabled = ((programmerCaps[5] & (int)enumVoltages.V3_3) != 0);
+			radioButton25V.Enabled = ((programmerCaps[5] & (int)enumVoltages.V2_5) != 0);
+			radioButton18V.Enabled = ((programmerCaps[5] & (int)enumVoltages.V1_8) != 0);
 
             //----- File menu -----
 			fEnable = (guiStatusNow.Busy == Busy.IDLE);
@@ -507,37 +507,37 @@ namespace USBtoI2C
 
         private void radioButton5V_Click(object sender, EventArgs e)
         {
-            actSetVoltageSource(enumVoltages.VOLTAGE_5V);
+            actSetVoltageSource(enumVoltages.V5_0);
         }
 
         private void radioButton33V_Click(object sender, EventArgs e)
         {
-            actSetVoltageSource(enumVoltages.VOLTAGE_3_3V);
+            actSetVoltageSource(enumVoltages.V3_3);
         }
 
         private void radioButton25V_Click(object sender, EventArgs e)
         {
-            actSetVoltageSource(enumVoltages.VOLTAGE_2_5V);
+            actSetVoltageSource(enumVoltages.V2_5);
         }
 
         private void radioButton18V_Click(object sender, EventArgs e)
         {
-            actSetVoltageSource(enumVoltages.VOLTAGE_1_8V);
+            actSetVoltageSource(enumVoltages.V1_8);
         }
 
         private void IICSpeed400KToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            actSetI2CSpeed(enumI2Cspeed.I2C_speed_400K);
+            actSetI2CSpeed(enumI2Cspeed.I2C_400K);
         }
 
         private void IICSpeed100KToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            actSetI2CSpeed(enumI2Cspeed.I2C_speed_100K);
+            actSetI2CSpeed(enumI2Cspeed.I2C_100K);
         }
 
         private void IICSpeed50KToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            actSetI2CSpeed(enumI2Cspeed.I2C_speed_50K);
+            actSetI2CSpeed(enumI2Cspeed.I2C_50K);
         }
 
         private void listBoxBridges_Click(object sender, EventArgs e)

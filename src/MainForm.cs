@@ -193,7 +193,7 @@ namespace USBtoI2C
 
         private Boolean CheckReadByte(Int32 mode)
         {
-            if ((mode & (Int32)enumMode.rdByte3) != 0) return true;
+            if ((mode & (Int32)enumMode.Read) != 0) return true;
             else return false;
         }
 
@@ -279,19 +279,19 @@ namespace USBtoI2C
             switch (curVoltage)
             {
                 case "5.0":
-                    return enumVoltages.V_5_0;
+                    return enumVoltages.V5_0;
 
                 case "3.3":
-                    return enumVoltages.V_3_3;
+                    return enumVoltages.V3_3;
 
                 case "2.5":
-                    return enumVoltages.V_2_5;
+                    return enumVoltages.V2_5;
 
                 case "1.8":
-                    return enumVoltages.V_1_8;
+                    return enumVoltages.V1_8;
             }
 
-            return enumVoltages.V_5_0;
+            return enumVoltages.V5_0;
         }
 
         private enumI2Cspeed ReadCurrentI2Cspeed()
@@ -301,7 +301,7 @@ namespace USBtoI2C
 
             Int32 retCode = pp.I2C_GetSpeed(out speed, out s);
             if (!SUCCEEDED(retCode))
-                speed = enumI2Cspeed.kHz_100;
+                speed = enumI2Cspeed.I2C_100K;
             return speed;
         }
 
@@ -506,7 +506,7 @@ namespace USBtoI2C
             if (ListSeries.Length != 0)
                 chart.CreateSeries(ListSeries);
 
-            if (g_VarStruct.ChartSettingsStruct.AxisX_Type == enumAxisXUnits.Counts)
+            if (g_VarStruct.ChartSettingsStruct.AxisX_Type == enumAxisXUnits.Count)
                 chart.AxisXUnits = "cnts";
             else chart.AxisXUnits = "ms";
             chart.AxisYAutoRange = g_VarStruct.ChartSettingsStruct.AutoRangeAxisY;

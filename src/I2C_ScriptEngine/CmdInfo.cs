@@ -10,8 +10,7 @@ namespace I2C_ScriptEngine
         CMD_I2C,
         CMD_VCC,
         CMD_SPEED,
-        CMD_DELAY,
-        I2C = CMD_I2C
+        CMD_DELAY
     }
 
     /// <summary>
@@ -42,8 +41,7 @@ namespace I2C_ScriptEngine
     public enum enumAxisXUnits
     {
         Count,
-        Time,
-        Counts = Count
+        Time
     }
 
     /// <summary>
@@ -52,7 +50,7 @@ namespace I2C_ScriptEngine
     public enum enumMode
     {
         /// <summary>The byte is read from the slave.</summary>
-        rdByte3 = 0x1,
+        Read = 0x1,
         /// <summary>A (repeated) start with the address goes before the byte.</summary>
         Start = 0x2,
         /// <summary>A stop follows the byte (after a read, the byte is NACKed).</summary>

@@ -286,7 +286,7 @@ namespace I2C_ScriptEngine
         {
             dataInSettings data = new dataInSettings();
             data.dataIn = new byte[] { read ? (byte)0 : (byte)lexem.Value };
-            data.mode = read ? (int)enumMode.rdByte3 : 0;
+            data.mode = read ? (int)enumMode.Read : 0;
             command.dataIn.Add(data);
             if (lexem.VarIndex >= 0)
             {
@@ -309,7 +309,7 @@ namespace I2C_ScriptEngine
             if (command.dataIn.Count == 0)
             {
                 dataInSettings empty = new dataInSettings();
-                empty.mode = read ? (int)enumMode.rdByte3 : 0;
+                empty.mode = read ? (int)enumMode.Read : 0;
                 command.dataIn.Add(empty);
             }
             command.dataIn[0].mode |= (int)enumMode.Start;
@@ -419,7 +419,7 @@ namespace I2C_ScriptEngine
             object result;
             int hr;
 
-            if ((last & (int)enumMode.rdByte3) != 0)
+            if ((last & (int)enumMode.Read) != 0)
                 hr = pp.I2C_ReadData((byte)command.Address, DataLength(command), stop, out result, out error);
             else
             {
