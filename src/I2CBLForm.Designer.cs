@@ -137,7 +137,7 @@ namespace USBtoI2C
             this.tsLabelStatus.Margin = new System.Windows.Forms.Padding(0, 3, 1, 2);
             this.tsLabelStatus.Name = "tsLabelStatus";
             this.tsLabelStatus.Size = new System.Drawing.Size(60, 17);
-            this.tsLabelStatus.Paint += new System.Windows.Forms.PaintEventHandler(this.toolStripStatusLabel2_Paint);
+            this.tsLabelStatus.Paint += new System.Windows.Forms.PaintEventHandler(this.tsLabelStatus_Paint);
             // 
             // openBootloaderDialog
             // 

@@ -48,10 +48,10 @@ namespace USBtoI2C
         private string strNACKedInfo = "";
 
 
-        private Boolean externaly = false;
+        private Boolean externalPower = false;
         private Boolean aborted = false;
         private Boolean busy = false;
-        private Boolean checke = true;
+        private Boolean detectAddress = true;
         private Boolean fChange = false;
 
         private int cbPrelIndex = 0;
@@ -82,7 +82,7 @@ namespace USBtoI2C
         private void I2CBLForm_Load(object sender, EventArgs e)
         {
             labelFPath.Text = openBootloaderDialog.FileName;
-            checke = true;
+            detectAddress = true;
             fChange = false;
             cbAddress.Items.Clear();
             cbAddress.Enabled = false;
@@ -104,9 +104,9 @@ namespace USBtoI2C
             this.pp = pp;
         }
 
-        public void SetExternaly(Boolean externaly)
+        public void SetExternalPower(Boolean externalPower)
         {
-            this.externaly = externaly;
+            this.externalPower = externalPower;
         }
 
         private string GetFileName()
@@ -184,7 +184,7 @@ namespace USBtoI2C
                 return true;
         }
 
-        private void toolStripStatusLabel2_Paint(object sender, PaintEventArgs e)
+        private void tsLabelStatus_Paint(object sender, PaintEventArgs e)
         {
             Color c;
             string s;
@@ -293,7 +293,7 @@ namespace USBtoI2C
 
             hr = pp.IsPortOpen(out nOpen, out strError);
 
-            if (nOpen == 0)
+            if (nOpen == (int)enumBooleans._false)
             {
                 MessageBox.Show("Port is not opened!", "Error!",
                         MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -307,7 +307,7 @@ namespace USBtoI2C
             if (!SUCCEEDED(hr))
                 return false;
 
-            if (nPower == 0 && !externaly)
+            if (nPower == (int)enumPower.NO_POWER && !externalPower)
             {
                 MessageBox.Show("Power is not detected on the active port!", "Error!",
                         MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -398,7 +398,7 @@ namespace USBtoI2C
                         cbAddress.Items.Add (((Convert.ToString (devices[i],16)).PadLeft(2,'0')).ToUpper());
                     cbAddress.SelectedIndex = 0;
                     cbAddress.Enabled = true;
-                    checke = false;
+                    detectAddress = false;
                 }
             }
             else
@@ -436,7 +436,7 @@ namespace USBtoI2C
                 byte addr = 0;
                 if (rbOn.Checked)
                 {
-                    if (!checke)
+                    if (!detectAddress)
                         addr = Byte.Parse(cbAddress.Items[cbAddress.SelectedIndex].ToString(), System.Globalization.NumberStyles.AllowHexSpecifier);
                     else
                     {
@@ -507,7 +507,7 @@ namespace USBtoI2C
         
         private Boolean CheckReadByte(int mode)
         {
-            if ((mode & 0x00000001) == 0x00000001)
+            if ((mode & (int)I2C_ScriptEngine.enumMode.Read) == (int)I2C_ScriptEngine.enumMode.Read)
                 return true;
             else
                 return false;
@@ -590,7 +590,7 @@ namespace USBtoI2C
         {
             string strNACKedInfo = "";
             cmdNo++;
-            if (IsNACKED(cmdInfo as I2C_ScriptEngine.CommandInfoI2C, out strNACKedInfo))
+            if (IsNACKED(cmdInfo, out strNACKedInfo))
             {
                 NACKED = true;
                 this.strNACKedInfo = strNACKedInfo;
@@ -668,7 +668,7 @@ namespace USBtoI2C
         {
             if (rbOff.Checked)
             {
-                checke = true;
+                detectAddress = true;
                 LoadAddresses();
                 cbAddress.SelectedIndex = cbPrelIndex;
             }
@@ -678,7 +678,7 @@ namespace USBtoI2C
         {
             if (rbOn.Checked)
             {
-                checke = true;
+                detectAddress = true;
                 fChange = false;
                 cbAddress.Enabled = false;
                 cbPrelIndex = cbAddress.SelectedIndex;

@@ -107,7 +107,7 @@ namespace USBtoI2C
             }
             else
             {
-                I2CBootLoaderForm.SetExternaly(false);
+                I2CBootLoaderForm.SetExternalPower(false);
                 DialogResult result = MessageBox.Show("Power is not detected on the active port."+"\r\n"
                     + "If power will be supplied externaly press continue, else cancel.", "Warning!",
                                                        MessageBoxButtons.OKCancel,
@@ -115,7 +115,7 @@ namespace USBtoI2C
 
                 if (result == DialogResult.OK)
                 {
-                    I2CBootLoaderForm.SetExternaly(true);
+                    I2CBootLoaderForm.SetExternalPower(true);
                     if (I2CBootLoaderForm.ShowDialog() == DialogResult.OK)
                     {
                     }
