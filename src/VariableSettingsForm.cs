@@ -746,8 +746,7 @@ namespace USBtoI2C
             if (path == "") return "";
             else
             {
-                path = System.IO.Path.GetDirectoryName(path);
-                return path;
+                return System.IO.Path.GetDirectoryName(path);
             }
         }
         public void GetLoadSavePath(out string loadPath, out string savePath)
@@ -844,8 +843,7 @@ namespace USBtoI2C
             varStruct.ChartSettingsStruct.AxisX_Type = axis_x_type;
 
 
-            Boolean auto_range = checkBoxAutoRange.Checked;
-            varStruct.ChartSettingsStruct.AutoRangeAxisY = auto_range;
+            varStruct.ChartSettingsStruct.AutoRangeAxisY = checkBoxAutoRange.Checked;
 
 
             varStruct.ChartSettingsStruct.AxisYMin = Convert.ToInt32(maskedTextBoxMin.Text);
@@ -907,9 +905,9 @@ namespace USBtoI2C
 
         private bool CheckVarName(string name)
         {
-            for (int VarNameStart = 0; VarNameStart < VariableName.Items.Count; VarNameStart++)
+            for (int i = 0; i < VariableName.Items.Count; i++)
             {
-                if (VariableName.Items[VarNameStart].ToString() == name) return true;
+                if (VariableName.Items[i].ToString() == name) return true;
             }
             return false;
         }
@@ -938,7 +936,7 @@ namespace USBtoI2C
                 {
                     string str_var = dataGridViewFlags.Rows[i-1].Cells[2].Value as string;
                     if (dataGridViewFlags.Rows[i-1].Cells[2].Value == null) str_var = "";
-                    if (!CheckVarName(str_var.ToString()))
+                    if (!CheckVarName(str_var))
                         dataGridViewFlags.Rows[i-1].Cells[2].Value = VariableName.Items[0].ToString();
                 }
                 else dataGridViewFlags.Rows[i-1].Cells[2].Value = "";
@@ -971,7 +969,7 @@ namespace USBtoI2C
                 Color col = StringToColor(cb.Items[e.Index].ToString());
                 using (SolidBrush brush = new SolidBrush(col))
                     e.Graphics.FillRectangle(brush, e.Bounds.X, e.Bounds.Y, e.Bounds.Height, e.Bounds.Height);
-                StrColor = col.Name.ToString();
+                StrColor = col.Name;
                 if(StrColor == "ffff0001") StrColor = "Red";
                 e.Graphics.DrawString(StrColor, e.Font, Brushes.Black, e.Bounds.X + e.Bounds.Height + 2, e.Bounds.Y);
             }
@@ -1260,7 +1258,7 @@ namespace USBtoI2C
             {
                 dataGridViewVariables.Rows[rowIndex].Cells["ColScale"].Value = previousScaleValue;
                 MessageBox.Show("Too long Scale value!\r\nIt must be in 16 byte range.",
-                    "Long variable value!".ToString(), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    "Long variable value!", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             catch (Exception)
             {
