@@ -112,7 +112,7 @@ namespace USBtoI2C
 		/// Required designer variable.
 		/// </summary>
 		private System.ComponentModel.IContainer  components = null;
-        private double              ration = 0;
+        private double              ratio = 0;
         private SaveParams          Params = new SaveParams();
         private PictureParams       bmpParams = new PictureParams();
         private BitmapConverter     bmpConverter;
@@ -129,8 +129,7 @@ namespace USBtoI2C
             comboBoxColor.SelectedIndex = 0;
             comboBoxDelimiter.SelectedIndex = 0;
             bmpConverter = new BitmapConverter();
-            string sPaletters = USBtoI2C.Properties.Resources.paletters;
-            bmpConverter.LoadAllXMLPaletters(sPaletters);
+            bmpConverter.LoadAllXMLPaletters(USBtoI2C.Properties.Resources.paletters);
 
             
 		}
@@ -799,7 +798,7 @@ namespace USBtoI2C
             if (this.checkBoxRatio.Checked)
             {
                 numericUpDownHeight.TextChanged -= new System.EventHandler(this.numericUpDownHeight_TextChanged);
-                numericUpDownHeight.Value = (decimal)(int)((double)((double)numericUpDownWidth.Value / ration));
+                numericUpDownHeight.Value = (int)((double)numericUpDownWidth.Value / ratio);
                 numericUpDownHeight.TextChanged += new System.EventHandler(this.numericUpDownHeight_TextChanged);
             }
 
@@ -809,7 +808,7 @@ namespace USBtoI2C
             if (this.checkBoxRatio.Checked)
             {
                 numericUpDownWidth.TextChanged -= new System.EventHandler(this.numericUpDownWidth_TextChanged);
-                numericUpDownWidth.Value = (decimal)(int)((double)((double)numericUpDownHeight.Value * ration));
+                numericUpDownWidth.Value = (int)((double)numericUpDownHeight.Value * ratio);
                 numericUpDownWidth.TextChanged += new System.EventHandler(this.numericUpDownWidth_TextChanged);
             }
         }
@@ -824,9 +823,9 @@ namespace USBtoI2C
 
         public void SetWidthHeight(int width, int height)
         {
-            numericUpDownWidth.Value = (decimal)width;
-            numericUpDownHeight.Value = (decimal)height;
-            ration = ((double)(System.Convert.ToDouble(chart.Width) / System.Convert.ToDouble(chart.Height)));
+            numericUpDownWidth.Value = width;
+            numericUpDownHeight.Value = height;
+            ratio = System.Convert.ToDouble(chart.Width) / System.Convert.ToDouble(chart.Height);
         }
 
         private void ExportDialog_Load(object sender, System.EventArgs e)
