@@ -50,28 +50,28 @@ namespace USBtoI2C
                 this.StartUpTick = 0;
             }
 
-            public long GetAvarageRate()
+            public long GetAverageRate()
             {
-                long currrentTick = 0;
-                Log.QueryPerformanceCounter(ref currrentTick);
+                long currentTick = 0;
+                Log.QueryPerformanceCounter(ref currentTick);
 
-                long rate = (long)totalSamples * tickFrequency / (currrentTick - StartUpTick);
+                long rate = totalSamples * tickFrequency / (currentTick - StartUpTick);
                 return rate;
             }
 
             public long GetCurrentRate()
             {
-                long currrentTick = 0;
-                Log.QueryPerformanceCounter(ref currrentTick);
+                long currentTick = 0;
+                Log.QueryPerformanceCounter(ref currentTick);
 
-                long rate = (long)samples * tickFrequency / (currrentTick - startTick);
+                long rate = samples * tickFrequency / (currentTick - startTick);
                 timeCount = 0;
                 samples = 0;
                 Log.QueryPerformanceCounter(ref startTick);
                 return rate;
             }
 
-            public void InitRateMeater()
+            public void InitRateMeter()
             {
                 this.samples = 0;
                 this.timeCount = 0;
@@ -81,7 +81,7 @@ namespace USBtoI2C
                 StartUpTick = startTick;
             }
 
-            public void RateMeaterUpdateCount(uint Count)
+            public void RateMeterUpdateCount(uint Count)
             {
                 timeCount++;
                 samples += Count;
@@ -240,7 +240,7 @@ namespace USBtoI2C
 
         public void PumpingQueueToFile()
         {
-            rateMeter.RateMeaterUpdateCount((uint)queueCommands.Count);
+            rateMeter.RateMeterUpdateCount((uint)queueCommands.Count);
             while (queueCommands.Count > 0)
             {
                 CmdInfo info = queueCommands.Dequeue();
@@ -264,7 +264,7 @@ namespace USBtoI2C
 
         void ProcessQueue()
         {
-            rateMeter.RateMeaterUpdateCount((uint)queueCommands.Count);
+            rateMeter.RateMeterUpdateCount((uint)queueCommands.Count);
             string temp = "";
             string strResult = "";
             string strLogResult="";
@@ -319,7 +319,7 @@ namespace USBtoI2C
                 if (g_VarStruct.ChartSettingsStruct.Packet > 1)
                 {
                     counter++;
-                    ((CmdInfo)cmdInfo).timeStamp = counter;
+                    cmdInfo.timeStamp = counter;
                 }
                 _ShowInTableAndChart(cmdInfo, true);
                 int MaxPointCount = tChart.GetPointCountMax();
@@ -429,7 +429,7 @@ namespace USBtoI2C
 
         bool CheckStopByte(int mode)
         {
-            if ((mode & 0x8) != 0)
+            if ((mode & (int)enumMode.Stop) != 0)
                 return true;
 
             return false;
@@ -437,7 +437,7 @@ namespace USBtoI2C
 
         bool CheckReadByte(int mode)
         {
-            if ((mode & 0x1) != 0)
+            if ((mode & (int)enumMode.Read) != 0)
                 return true;
 
             return false;
@@ -752,16 +752,14 @@ namespace USBtoI2C
 
         void _AppendCmd(CmdInfo cmdInfo)
         {
-            string strTotalResult = "";
             string strResult = "";
             GetCmdResult(cmdInfo, out strResult);
-            strTotalResult += strResult;
 
 
             if (cmdInfo.NewLine)
-                _AppendTextToLog(strTotalResult);
+                _AppendTextToLog(strResult);
             else
-                _AppendTextToLine(strTotalResult);
+                _AppendTextToLine(strResult);
 
 
             rtbOutput.SelectionStart = rtbOutput.TextLength;
@@ -811,7 +809,7 @@ namespace USBtoI2C
 
             writeI2C.Address = ((CommandInfoI2C)cmdInfo).Address;
             writeI2C.Mode = ((CommandInfoI2C)cmdInfo).Mode;
-            _cmdInfo.NewLine = ((CommandInfoI2C)cmdInfo).NewLine;
+            _cmdInfo.NewLine = cmdInfo.NewLine;
             _cmdInfo.timeStamp = cmdInfo.timeStamp;
 
             return (_cmdInfo);
@@ -903,7 +901,7 @@ namespace USBtoI2C
         public void SetMode(LogMode mode)
         {
             this.logMode = mode;
-            rateMeter.InitRateMeater();
+            rateMeter.InitRateMeter();
             cmdCount = 0;
             counter = 0;
         }
@@ -1208,7 +1206,7 @@ namespace USBtoI2C
             else
             {
                 ((CommandInfoI2C)FileModeData.cmdInfo).dataIn[0].mode = 3;
-                ((CommandInfoI2C)FileModeData.cmdInfo).dataIn[((CommandInfoI2C)FileModeData.cmdInfo).dataIn.Count - 1].mode |= 8;
+                ((CommandInfoI2C)FileModeData.cmdInfo).dataIn[((CommandInfoI2C)FileModeData.cmdInfo).dataIn.Count - 1].mode |= (int)enumMode.Stop;
             }
         }
 
@@ -1325,12 +1323,12 @@ namespace USBtoI2C
             if (GetMode() == LogMode.TOFILE)
             {
                 this.ShowFileData();
-                UpdateStatusStripInfo("Ct=" + rateMeter.totalSamples + " Rate=" + rateMeter.GetAvarageRate().ToString() + " smp/s");
+                UpdateStatusStripInfo("Ct=" + rateMeter.totalSamples + " Rate=" + rateMeter.GetAverageRate().ToString() + " smp/s");
             }
             if (this.GetMode() == LogMode.REPEAT)
             {
                 this.ShowDataInTable(LogMode.REPEAT);
-                UpdateStatusStripInfo("Ct=" + rateMeter.totalSamples + " Rate=" + rateMeter.GetAvarageRate().ToString() + " smp/s");
+                UpdateStatusStripInfo("Ct=" + rateMeter.totalSamples + " Rate=" + rateMeter.GetAverageRate().ToString() + " smp/s");
 
                 string[] lines;
                 clOutput.GetAllLines(out lines);

@@ -290,11 +290,11 @@ namespace I2C_ScriptEngine
             command.dataIn.Add(data);
             if (lexem.VarIndex >= 0)
             {
-                VarParams var = new VarParams();
-                var.VarIndex = lexem.VarIndex;
-                var.ByteIndex = lexem.ByteIndex;
-                var.VarPos = command.dataIn.Count;
-                command.VarParams.Add(var);
+                VarParams varParams = new VarParams();
+                varParams.VarIndex = lexem.VarIndex;
+                varParams.ByteIndex = lexem.ByteIndex;
+                varParams.VarPos = command.dataIn.Count;
+                command.VarParams.Add(varParams);
                 if (!command.ListOfActiveVars.Contains(lexem.VarIndex))
                     command.ListOfActiveVars.Add(lexem.VarIndex);
             }
