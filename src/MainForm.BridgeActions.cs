@@ -418,30 +418,30 @@ namespace USBtoI2C
 
 			string Script = GenerateScript(lStart, lEnd);
 
-			List<CmdInfo> LeL = null;
-			RunResult RR = ScriptEngine.GetPreparsedInfo(Script, ref LeL);
+			List<CmdInfo> commands = null;
+			RunResult RR = ScriptEngine.GetPreparsedInfo(Script, ref commands);
 			if (!CheckScriptError(RR, lStart)) return;
 
-			CmdInfo CIi = null;
-			for (int Ii = 0; Ii < LeL.Count; Ii++)
+			CmdInfo readCmd = null;
+			for (int i = 0; i < commands.Count; i++)
 			{
-                if (LeL[Ii].GetCmdType() == enumCmdType.CMD_I2C && CheckReadByte(((CommandInfoI2C)LeL[Ii]).dataIn[0].mode))
+                if (commands[i].GetCmdType() == enumCmdType.CMD_I2C && CheckReadByte(((CommandInfoI2C)commands[i]).dataIn[0].mode))
 				{
-					CIi = LeL[Ii];
+					readCmd = commands[i];
 					break;
 				}
 			}
 
-			if (CIi == null)
+			if (readCmd == null)
 				MessageBox.Show("Can't start ToFile mode!\r\nIt should be single read command.", "Error !", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			else
 			{
-				if (((CommandInfoI2C)CIi).dataIn.Count == 1)	// It has to be the only byte to be read
-                    ((CommandInfoI2C)CIi).dataIn[0].mode = 11;   // to Single Read
+				if (((CommandInfoI2C)readCmd).dataIn.Count == 1)	// It has to be the only byte to be read
+                    ((CommandInfoI2C)readCmd).dataIn[0].mode = 11;   // to Single Read
 				else
 				{
-                    ((CommandInfoI2C)CIi).dataIn[0].mode = 3;
-                    ((CommandInfoI2C)CIi).dataIn[((CommandInfoI2C)CIi).dataIn.Count - 1].mode |= 8;           // Add NACK in the end
+                    ((CommandInfoI2C)readCmd).dataIn[0].mode = 3;
+                    ((CommandInfoI2C)readCmd).dataIn[((CommandInfoI2C)readCmd).dataIn.Count - 1].mode |= (int)enumMode.Stop;           // Add NACK in the end
 				}
                 ScriptEngine.SetAxisXType(g_VarStruct.ChartSettingsStruct.AxisX_Type);
 				logSystem.SetMode(LogMode.TOFILE);
@@ -451,7 +451,7 @@ namespace USBtoI2C
 				logSystem.ClearChartLog();
 
 				List<CmdInfo> LSTCI = new List<CmdInfo>();
-				LSTCI.Add(CIi);
+				LSTCI.Add(readCmd);
 				if (!ScriptEngine.RunCommands(LSTCI, 0, 0))
 				{
 					MessageBox.Show("Can't start execution!" + "\r\n" + "Application is busy now, other script is running.", "Error !", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -461,14 +461,14 @@ namespace USBtoI2C
 
 		public void actFileName()
 		{
-			bool isCliced = false;
+			bool isClicked = false;
 			if (GetPath(GetSaveBustFileNamePath()) != "")
 				saveBurstFileNameDialog.InitialDirectory = GetPath(GetSaveBustFileNamePath());
 			saveBurstFileNameDialog.FileName = GetSaveBustFileNamePath();
 			if (saveBurstFileNameDialog.ShowDialog() == DialogResult.OK)
-				isCliced = true;
+				isClicked = true;
 			CacheSaveBustFileNamePath(saveBurstFileNameDialog.FileName);
-			if (isCliced)
+			if (isClicked)
 				actSetBustFileName();
 		}
 
@@ -480,7 +480,7 @@ namespace USBtoI2C
 
 			if (SUCCEEDED(resultVal))
 			{
-				if (vreg != 0)
+				if (vreg != (int)enumPower.NO_POWER)
 					pp.PowerOff(out m_sLastError);
 				else
 				{
@@ -501,7 +501,7 @@ namespace USBtoI2C
 			int isOpen = 0;
 			pp.IsPortOpen(out isOpen, out m_sLastError);
 
-			if (isOpen == 0)
+			if (isOpen == (int)enumBooleans._false)
 				actSetActivePort(progID);
 		}
 

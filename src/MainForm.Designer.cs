@@ -367,7 +367,7 @@ namespace USBtoI2C
           saveOtherToolStripMenuItem.Name = "saveOtherToolStripMenuItem";
           saveOtherToolStripMenuItem.Size = new Size(163, 22);
           saveOtherToolStripMenuItem.Text = "Save Other";
-          saveOtherToolStripMenuItem.Click += new EventHandler(sdaveOtherToolStripMenuItem_Click);
+          saveOtherToolStripMenuItem.Click += new EventHandler(saveOtherToolStripMenuItem_Click);
           //
           // toolStripSeparator5
           //

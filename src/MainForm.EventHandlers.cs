@@ -43,11 +43,11 @@ namespace USBtoI2C
 			buttonConnect.ImageIndex = idx;
 
             //----- Main -----
-            fEnable = (guiStatusNow.Connection == 0) && (guiStatusNow.Busy == Busy.IDLE);
+            fEnable = (guiStatusNow.Connection == Connection.CONNECTED) && (guiStatusNow.Busy == Busy.IDLE);
             buttonRepeat.Enabled = fEnable;
 			sendRepeatToolStripMenuItem.Enabled = fEnable;
 
-            fEnable = (guiStatusNow.Connection == 0) && (guiStatusNow.Busy == Busy.BUSY);
+            fEnable = (guiStatusNow.Connection == Connection.CONNECTED) && (guiStatusNow.Busy == Busy.BUSY);
             buttonStop.Enabled = fEnable;
 			stopToolStripMenuItem.Enabled = fEnable;
 
@@ -81,7 +81,7 @@ namespace USBtoI2C
                                 && (guiStatusNow.Connection == Connection.CONNECTED);
 
             //----- Power -----
-			groupBoxPower.Enabled = (guiStatusNow.Connection == 0) && (guiStatusNow.Busy == Busy.IDLE);
+			groupBoxPower.Enabled = (guiStatusNow.Connection == Connection.CONNECTED) && (guiStatusNow.Busy == Busy.IDLE);
 			radioButton5V.Enabled = ((programmerCaps[5] & (int)enumVoltages.V5_0) != 0);
 			radioButton33V.Enabled = ((programmerCaps[5] & (int)enumVoltages.V3_3) != 0);
 			radioButton25V.Enabled = ((programmerCaps[5] & (int)enumVoltages.V2_5) != 0);
@@ -293,7 +293,7 @@ namespace USBtoI2C
             theExportDialog.ShowDialog();
         }
 
-        private void sdaveOtherToolStripMenuItem_Click(object sender, EventArgs e)
+        private void saveOtherToolStripMenuItem_Click(object sender, EventArgs e)
         {
             toolStripButtonExportCollectedData_Click(sender, e);
         }
@@ -701,7 +701,7 @@ namespace USBtoI2C
                 string str = Clipboard.GetText();
                 if (str != "") Clipboard.SetText(str); 
                 Check_DEL_BACKSPACE = false;
-                EmptyRTB = true;
+                TextPasted = true;
             }
             if (e.KeyData == Keys.Delete || e.KeyData == Keys.Back || e.KeyData == (Keys.Shift | Keys.Delete))  //Shift+Del
                 Check_DEL_BACKSPACE = true;
@@ -714,11 +714,11 @@ namespace USBtoI2C
             }
             else if (e.KeyCode == Keys.Return)
             {
-                string ProgId = "";
+                string strError = "";
                 int is_connected = 0;
 
-                pp.IsPortOpen(out is_connected, out ProgId);
-                if (is_connected != 0)
+                pp.IsPortOpen(out is_connected, out strError);
+                if (is_connected != (int)enumBooleans._false)
                 {
                     logSystem.UpdateStatusStripInfo("wait...");
                     actSend();
@@ -738,7 +738,7 @@ namespace USBtoI2C
             actNormalQuality();
         }
 
-        private void ScriptEngine_ExecutedLine(int totalCount, int lineNumber, bool fCancel)
+        private void ScriptEngine_LineCompiled(int totalCount, int lineNumber, bool fCancel)
         {
             if (lineNumber == 0) BuildRunningShow(true);
             tsBuildPrBar.Minimum = 0;
@@ -802,8 +802,6 @@ namespace USBtoI2C
                     string name = CLexemT.LexemTable[indx].LexName;
                     LexemType lt = CLexemT.LexemTable[indx].LexType;
                     int st = CLexemT.LexemTable[indx].St_Pos;
-                    int end = CLexemT.LexemTable[indx].End_Pos;
-                    int lNumber = CLexemT.LexemTable[indx].LNumber;
                     LexemType lSyntax = CLexemT.LexemTable[indx].Syntax_Status;
 
                     richTextBoxInput.Select(FirstChIndex + st, name.Length);
@@ -850,9 +848,7 @@ namespace USBtoI2C
 						
             CLexemT.Clear();            
 
-            int StartIndex = 0;
-            
-            for (int i = StartIndex; i < NumOfLines; i++)
+            for (int i = 0; i < NumOfLines; i++)
             {
                 CLexemA.SetCommandLine(linesRtb[i], i);
                 CLexemA.StripCommand(g_VarStruct);
@@ -962,9 +958,9 @@ namespace USBtoI2C
 
         private void Process()
         {
-            if (EmptyRTB || Check_CTRL_ENTER || LinesSize != richTextBoxInput.Lines.Length)
+            if (TextPasted || Check_CTRL_ENTER || LinesSize != richTextBoxInput.Lines.Length)
             {
-                EmptyRTB = false;
+                TextPasted = false;
                 Check_CTRL_ENTER = false;
                 Process("all");
             }

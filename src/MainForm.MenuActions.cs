@@ -42,7 +42,7 @@ namespace USBtoI2C
            
             string PreCMD_To_Insert = "r 00";
             string Commands = "";            
-            string GreaterSymbol = "";
+            string lineBreak = "";
 
             SetInsertCmdLine(true);
 
@@ -50,8 +50,8 @@ namespace USBtoI2C
             richTextBoxInput.ScrollToCaret();
 
             if (richTextBoxInput.Lines.Length != 0)
-                if (richTextBoxInput.Lines[richTextBoxInput.Lines.Length - 1].ToString() != "")
-                    GreaterSymbol = "\r\n";
+                if (richTextBoxInput.Lines[richTextBoxInput.Lines.Length - 1] != "")
+                    lineBreak = "\r\n";
 
             for (int i = 0; i < g_VarStruct.VarSettings.Count; i++)
             {
@@ -61,7 +61,7 @@ namespace USBtoI2C
                 Commands += " " + GetVarCommandByType(g_VarStruct.VarSettings[i].Type, i);
             }
 
-            richTextBoxInput.AppendText(GreaterSymbol + PreCMD_To_Insert+Commands);
+            richTextBoxInput.AppendText(lineBreak + PreCMD_To_Insert+Commands);
                 
         }
 
@@ -96,12 +96,12 @@ namespace USBtoI2C
         public void actBootloader()
         {
             int power_res = 0;
-            int lSucceeded = pp.GetPower(out power_res, out m_sLastError);
+            int retCode = pp.GetPower(out power_res, out m_sLastError);
 
-             if (!SUCCEEDED(lSucceeded))
+             if (!SUCCEEDED(retCode))
                  return;
 
-            if (power_res != 0)
+            if (power_res != (int)PP_COM_Wrapper.enumPower.NO_POWER)
             {
                 I2CBootLoaderForm.ShowDialog();
             }
@@ -137,12 +137,12 @@ namespace USBtoI2C
         public void actCopyWaveForm()
         {
             int image_width = 0;
-            int image_heigth = 0;
+            int image_height = 0;
             
-            GetChartSize(out image_width, out image_heigth);
+            GetChartSize(out image_width, out image_height);
 
             Bitmap image = null;
-            chart.DrawToBitmap(image_width, image_heigth, ref image);
+            chart.DrawToBitmap(image_width, image_height, ref image);
             Clipboard.SetImage(image);
         }
 
@@ -166,8 +166,8 @@ namespace USBtoI2C
         {
             string path;
             
-            System.Reflection.Assembly fooBar = System.Reflection.Assembly.GetEntryAssembly();
-            string dirPath = System.IO.Path.GetDirectoryName(fooBar.Location);            
+            System.Reflection.Assembly entryAssembly = System.Reflection.Assembly.GetEntryAssembly();
+            string dirPath = System.IO.Path.GetDirectoryName(entryAssembly.Location);            
             path = dirPath+"\\HelpFile.chm";
 
             Help.ShowHelp(this.ct, path);
@@ -183,8 +183,7 @@ namespace USBtoI2C
 
         public void actSetBustFileName()
         {
-            string FileName = GetFileName(GetSaveBustFileNamePath());
-            labelFName.Text = FileName;
+            labelFName.Text = GetFileName(GetSaveBustFileNamePath());
             toolTip.SetToolTip(labelFName, labelFName.Text);           
         }
 

@@ -30,7 +30,7 @@ namespace USBtoI2C
 
         private List<Lexem> List = new List<Lexem>();
         private int LinesSize = 0;
-        private bool EmptyRTB = false;
+        private bool TextPasted = false;
         public bool Check_CTRL_ENTER = false;
         public bool Check_DEL_BACKSPACE = false;
 
@@ -160,8 +160,8 @@ namespace USBtoI2C
 
         private string GenerateScript(Int32 UpIndex, Int32 DownIndex)
         {
-            int _start = 0, _end = 0;
-            StoreCurrent(ref _start, ref _end);
+            int _start = 0, _length = 0;
+            StoreCurrent(ref _start, ref _length);
 
             string s = "";
 
@@ -179,7 +179,7 @@ namespace USBtoI2C
             s = richTextBoxInput.SelectedText;
 
             if (prevLength == 0) richTextBoxInput.SelectionLength = 0;
-            RestoreCurrent(_start, _end);
+            RestoreCurrent(_start, _length);
 
             return s;
         }
@@ -274,7 +274,7 @@ namespace USBtoI2C
         {
             string curVoltage, arrVoltages;
 
-            int res = pp.GetPowerVoltage(out curVoltage, out arrVoltages);
+            pp.GetPowerVoltage(out curVoltage, out arrVoltages);
 
             switch (curVoltage)
             {
@@ -564,7 +564,7 @@ namespace USBtoI2C
         private void BuildProgressShow(Boolean state)
         {
             if (eventLineCompiled == null)
-                eventLineCompiled = ScriptEngine_ExecutedLine;
+                eventLineCompiled = ScriptEngine_LineCompiled;
 
             if (state)
             {
@@ -624,32 +624,32 @@ namespace USBtoI2C
             // Fetch its current placement.
             Win32.GetWindowPlacement(Handle, ref wp);
             // bail if we don't get at least one size.
-            bool GotZeroSize = PersistantData.GetTop(out wp.normalPosition.Top);
+            bool GotSize = PersistantData.GetTop(out wp.normalPosition.Top);
 
-            if (!GotZeroSize)
+            if (!GotSize)
                 return;
 
             // okay, we got something. grab the rest.  The last one to grab is the
             // maximized state, because when we start setting the form sizes, it
             // will resize itself in the maximized environment.
-            GotZeroSize = PersistantData.GetLeft(out wp.normalPosition.Left);
+            GotSize = PersistantData.GetLeft(out wp.normalPosition.Left);
 
-            if (!GotZeroSize)
+            if (!GotSize)
                 return;
 
-            GotZeroSize = PersistantData.GetBottom(out wp.normalPosition.Bottom);
+            GotSize = PersistantData.GetBottom(out wp.normalPosition.Bottom);
 
-            if (!GotZeroSize)
+            if (!GotSize)
                 return;
 
-            GotZeroSize = PersistantData.GetRight(out wp.normalPosition.Right);
+            GotSize = PersistantData.GetRight(out wp.normalPosition.Right);
 
-            if (!GotZeroSize)
+            if (!GotSize)
                 return;
 
-            GotZeroSize = PersistantData.GetMaximized(out wp.showCmd);
+            GotSize = PersistantData.GetMaximized(out wp.showCmd);
 
-            if (!GotZeroSize)
+            if (!GotSize)
                 return;
 
             wp.length = Marshal.SizeOf(typeof(Win32.WINDOWPLACEMENT));

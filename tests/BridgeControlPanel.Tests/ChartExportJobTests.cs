@@ -182,7 +182,7 @@ namespace BridgeControlPanel.Tests
                 Collect(app, 3);
                 string chartBmp = null, smallBmp = null, greyBmp = null, text = null, excel = null;
                 // Chart > Save Other opens the dialog at the chart's size, as the tool bar button does
-                InExportDialog(app, "sdaveOtherToolStripMenuItem_Click", dialog =>
+                InExportDialog(app, "saveOtherToolStripMenuItem_Click", dialog =>
                 {
                     chartBmp = SaveAs(app, dialog, "chart.bmp");
                     Field<ComboBox>(dialog, "comboBoxColor").SelectedIndex = 2;
