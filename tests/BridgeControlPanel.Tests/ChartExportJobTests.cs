@@ -150,7 +150,7 @@ namespace BridgeControlPanel.Tests
                 app.Get<RadioButton>("rbNormal").Checked = true;
                 Assert.True(smooth > 2 * Shades(chart));
 
-                // the .emf choice runs; the Windows API stand-in writes no metafile (PLAN.md)
+                // the .emf choice runs; the Windows API stand-in writes no metafile
                 SaveFileDialog saveWave = app.Get<SaveFileDialog>("saveWaveDialog");
                 saveWave.FilterIndex = 3;
                 SaveAs(app, saveWave, "wave.emf", () => app.Click("saveWaveformToolStripMenuItem_Click"));
